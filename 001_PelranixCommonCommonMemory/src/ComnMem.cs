@@ -402,7 +402,7 @@ namespace Pelranix.Common.CommonMemory
 			return readData.ToString();
 		}
 
-		public void AsyncMemWriteAndRead(string writeData, PelranixComnMemStringCallback responseCallback)
+		public void AsyncMemWriteAndRead(string writeData, PelranixComnMemStringCallback responseCallback = null)
 		{
 			WriteStringCallbackStruct callbackStruct = new WriteStringCallbackStruct(writeData, responseCallback);
 			Thread myWriteThread = new Thread(new ParameterizedThreadStart(MemWriteAndReadThread));

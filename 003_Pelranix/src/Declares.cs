@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using Pelranix.Data;
 using System.Windows.Forms;
 
@@ -5,6 +7,52 @@ namespace Pelranix
 {
 	namespace Data
 	{
+
+		// Win32 の POINT
+		public struct POINT
+		{
+			public int x;
+			public int y;
+		}
+
+		// Win32 の RECT
+		public struct RECT
+		{
+			public int left;
+			public int top;
+			public int right;
+			public int bottom;
+		}
+
+		// Win32 の PAINTSTRUCT (32bit)
+		[StructLayout(LayoutKind.Sequential)]
+		public struct PAINTSTRUCT
+		{
+			public IntPtr hdc;
+			public bool fErase;
+			public RECT rcPaint;
+			public bool fRestore;
+			public bool fIncUpdate;
+			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+			public byte[] rgbReserved;
+		}
+
+		// 設定ファイル名 (基本設定ファイルとマスター設定ファイル)
+		public class SettingFileNames
+		{
+			private static SettingFileNames settingFileNames = null;
+
+			public string BaseSettingFile = "PelranixSetting.txt";
+			public string MasterSettingFile = "PelranixSettingMaster.txt";
+
+			public static SettingFileNames GetInstance()
+			{
+				if (settingFileNames == null) {
+					settingFileNames = new SettingFileNames();
+				}
+				return settingFileNames;
+			}
+		}
 		// 候補
 		public class CandidateValue
 		{

@@ -200,6 +200,15 @@ namespace Pelranix.Function
         }
 
         /// <summary>
+        /// URL を直接入力した後に URL 予測候補を更新して表示し直す
+        /// </summary>
+        public void IEPredURL()
+        {
+            PelranixUrlPred.PelranixUrlTrans(0);
+            PelranixTools.PelranixPostMessage(2082, IntPtr.Zero, IntPtr.Zero);    // WM_PELRANIX_KEYB_UYOSOKU_SHOW
+        }
+
+        /// <summary>
         /// Returns a class name only when the foreground application or window has changed since
         /// the last call. It returns null for an empty class name or for no change.
         /// </summary>

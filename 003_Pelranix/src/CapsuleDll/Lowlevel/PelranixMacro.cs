@@ -4,7 +4,6 @@ namespace Pelranix.CapsuleDll.Lowlevel
     using System.Runtime.InteropServices;
     using System.Text;
 
-    using Pelranix.CapsuleDll.Mediumlevel;
     /// <summary>
     /// One macro step: group is sent as the message, fnc as wParam and arg as the text in lParam.
     /// </summary>

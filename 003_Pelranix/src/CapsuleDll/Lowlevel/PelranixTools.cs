@@ -27,6 +27,49 @@ namespace Pelranix.CapsuleDll.Lowlevel
         public const uint VERIFY_NG = 0x00002;
         public const uint VERIFY_TEST = 0x00003;
 
+        /// <summary>
+        /// 仮想キーコード (StringToVk / SysStringToVk / MouseStringToVk の戻り値)。
+        /// マウス操作の値は Windows が割り当てていないコードを使う。
+        /// </summary>
+        public enum VEC : byte
+        {
+            VK_LBUTTON = 0x01,
+            VK_RBUTTON = 0x02,
+            VK_MBUTTON = 0x04,
+            VK_BACK = 0x08,
+            VK_SHIFT = 0x10,
+            VK_CONTROL = 0x11,
+            VK_MENU = 0x12,
+            VK_V = 0x56,
+            VK_LWIN = 0x5B,
+            VK_NUMPAD2 = 0x62,
+            VK_NUMPAD4 = 0x64,
+            VK_NUMPAD6 = 0x66,
+            VK_NUMPAD8 = 0x68,
+            VK_LBUTTON_PRESS = 0x88,
+            VK_LBUTTON_RELEASE = 0x89,
+            VK_RBUTTON_PRESS = 0x8A,
+            VK_RBUTTON_RELEASE = 0x8B,
+            VK_MBUTTON_PRESS = 0x8C,
+            VK_MBUTTON_RELEASE = 0x8D,
+            VK_LBUTTON_LBUTTON = 0x8E,
+            VK_LBUTTON_LBUTTON_REPEAT = 0x8F,
+            VK_RBUTTON_RBUTTON = 0x97,
+            VK_RBUTTON_RBUTTON_REPEAT = 0x98,
+            VK_MBUTTON_MBUTTON = 0x99,
+            VK_MBUTTON_MBUTTON_REPEAT = 0x9A,
+            VK_LSHIFT = 0xA0,
+            VK_RSHIFT = 0xA1,
+        }
+
+        /// <summary>
+        /// メインウィンドウへ送るメッセージ
+        /// </summary>
+        public enum WM : uint
+        {
+            LOGOUT_EDIT = 2080,     // WM_PELRANIX_KEYB_YOSOKU_SHOW (読みの変更後に変換候補を再表示)
+        }
+
         [DllImport("PelranixTools.dll")]
         private static extern uint PelranixGetOsType();
         [DllImport("PelranixTools.dll")]

@@ -27,6 +27,20 @@ namespace Pelranix.CapsuleDll.Lowlevel
 		public const int KEYEVENTF_EXTENDEDKEY = 0x0001;
 
 		private const int VK_KANJI = 0x19;
+		public const int VK_SHIFT = 0x10;
+		public const int VK_CONTROL = 0x11;
+		public const int VK_MENU = 0x12;
+
+		public const uint WM_CLOSE = 0x0010;
+		public const uint WM_QUIT = 0x0012;
+
+		public const int MOUSEEVENTF_MOVE = 0x0001;
+		public const int MOUSEEVENTF_LEFTDOWN = 0x0002;
+		public const int MOUSEEVENTF_LEFTUP = 0x0004;
+		public const int MOUSEEVENTF_RIGHTDOWN = 0x0008;
+		public const int MOUSEEVENTF_RIGHTUP = 0x0010;
+		public const int MOUSEEVENTF_MIDDLEDOWN = 0x0020;
+		public const int MOUSEEVENTF_MIDDLEUP = 0x0040;
 
 		/// <summary>
 		/// Values of INPUT.type, which tells SendInput which member of the union to read.
@@ -188,6 +202,8 @@ namespace Pelranix.CapsuleDll.Lowlevel
 			/// 4-byte type field. This matches the 32-bit layout; on 64-bit the union starts at
 			/// offset 8.
 			/// </summary>
+			public const UInt32 INPUT_KEYBOARD = 1;
+
 			[FieldOffset(0)]
 			public UInt32 type;
 			[FieldOffset(4)]
