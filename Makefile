@@ -14,9 +14,11 @@ csharp:
 	dotnet build tests/Pelranix.Tests.csproj -nologo -v q
 
 native:
+	mkdir -p $(BIN)
+	$(MAKE) -C stubs/win32 OUT=$(CURDIR)/$(BIN)
 
 test: all
-	MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.dll
+	MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.dll -noshadow
 
 clean:
 	rm -rf $(BIN) */obj tests/obj
