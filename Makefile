@@ -16,6 +16,7 @@ csharp:
 native:
 	mkdir -p $(BIN)
 	$(MAKE) -C stubs/win32 OUT=$(CURDIR)/$(BIN)
+	$(MAKE) -C native OUT=$(CURDIR)/$(BIN)
 
 test: all
 	MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.dll -noshadow

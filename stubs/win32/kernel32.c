@@ -2,7 +2,8 @@
  * kernel32.c -- stand-in for the Windows kernel32.dll (built to libkernel32.so).
  *
  * The few kernel calls the program makes, handed to Linux: thread ids are the kernel's,
- * WinExec starts the command line through /bin/sh.
+ * WinExec starts the command line through /bin/sh, and the system says it is Windows 7
+ * (6.1), the newest version the program knows.
  */
 #define _GNU_SOURCE
 #include <spawn.h>
@@ -51,4 +52,17 @@ EXPORT DWORD WINAPI GetModuleFileName(HMODULE module, LPSTR buf, DWORD size)
     }
     buf[n] = 0;
     return (DWORD)n;
+}
+
+EXPORT BOOL WINAPI GetVersionExA(OSVERSIONINFOA *vi)
+{
+    if (vi == NULL) {
+        return FALSE;
+    }
+    vi->dwMajorVersion = 6;
+    vi->dwMinorVersion = 1;
+    vi->dwBuildNumber = 7601;
+    vi->dwPlatformId = 2;   /* VER_PLATFORM_WIN32_NT */
+    strcpy(vi->szCSDVersion, "");
+    return TRUE;
 }

@@ -5,13 +5,18 @@
  * windows are X windows (class in WM_CLASS, title in WM_NAME), the foreground window and the
  * focus are the X input focus (no window manager runs), keys and mouse go out through XTest,
  * key state is read with XQueryKeymap. Messages, timers and the quit flag live in a queue per
- * thread, as on Windows.
+ * thread, as on Windows; the program's own windows get their X events as messages there.
+ *
+ * The window procedures of the program take 32-bit message parameters (32-bit Windows). A
+ * parameter that does not fit in 32 bits is a pointer into this 64-bit process: the procedure
+ * gets a pointer to a copy, below 2 GB, of the NUL-terminated string it points to.
  */
 #define _GNU_SOURCE
 #include <pthread.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <stdio.h>
 #include <unistd.h>
 #include <sys/mman.h>
 #include <sys/syscall.h>
@@ -272,9 +277,13 @@ typedef struct QMSG { MSG msg; struct QMSG *next; } QMSG;
 typedef struct TIMER {
     HWND hwnd; UINT_PTR id; UINT elapse; uint64_t due; TIMERPROC proc; struct TIMER *next;
 } TIMER;
+typedef struct SENT {
+    HWND hwnd; UINT msg; WPARAM wParam; LPARAM lParam; LRESULT result; BOOL done; struct SENT *next;
+} SENT;
 typedef struct QUEUE {
     DWORD tid;
     QMSG *head, *tail;
+    SENT *sent;
     TIMER *timers;
     BOOL quit;
     int quitCode;
@@ -325,6 +334,221 @@ static void QueuePost(QUEUE *q, HWND hwnd, UINT msg, WPARAM wParam, LPARAM lPara
     pthread_mutex_unlock(&g_lock);
 }
 
+/* ------------------------------------------------------------------------------------------
+ * The program's own windows
+ * ---------------------------------------------------------------------------------------- */
+typedef struct CLASS { char name[64]; WNDPROC proc; struct CLASS *next; } CLASS;
+typedef struct WND {
+    HWND hwnd; WNDPROC proc; QUEUE *queue; LONG style; BOOL invalid; int width, height;
+    struct WND *next;
+} WND;
+
+static CLASS *g_classes = NULL;
+static WND *g_wnds = NULL;
+
+static WND *FindWnd(HWND hwnd)
+{
+    WND *w;
+    for (w = g_wnds; w != NULL && w->hwnd != hwnd; w = w->next) ;
+    return w;
+}
+
+/* A copy below 2 GB of the string p points to, for a procedure that takes 32 bits. */
+static LPARAM LowParam(uintptr_t v, void **copy)
+{
+    size_t n;
+    char *low;
+
+    if (v <= 0xFFFFFFFFu) {
+        return (LPARAM)v;
+    }
+    n = strlen((const char *)v) + 1;
+    low = mmap(NULL, n, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_32BIT, -1, 0);
+    if (low == MAP_FAILED) {
+        return 0;
+    }
+    memcpy(low, (const char *)v, n);
+    *copy = low;
+    return (LPARAM)(uintptr_t)low;
+}
+
+static LRESULT CallProc(WNDPROC proc, HWND hwnd, UINT msg, WPARAM wParam, LPARAM lParam)
+{
+    void *w = NULL, *l = NULL;
+    LRESULT r;
+    WPARAM wp = (WPARAM)LowParam(wParam, &w);
+    LPARAM lp = LowParam((uintptr_t)lParam, &l);
+
+    r = proc(hwnd, msg, wp, lp);
+    if (w) munmap(w, strlen(w) + 1);
+    if (l) munmap(l, strlen(l) + 1);
+    return r;
+}
+
+EXPORT WORD WINAPI RegisterClassA(const WNDCLASSA *wc)
+{
+    CLASS *c = calloc(1, sizeof(CLASS));
+
+    snprintf(c->name, sizeof(c->name), "%s", wc->lpszClassName);
+    c->proc = wc->lpfnWndProc;
+    pthread_mutex_lock(&g_lock);
+    c->next = g_classes;
+    g_classes = c;
+    pthread_mutex_unlock(&g_lock);
+    return 1;
+}
+
+/* An X window, its class in WM_CLASS and its title in WM_NAME; it belongs to this thread. */
+EXPORT HWND WINAPI CreateWindowExA(DWORD exStyle, LPCSTR className, LPCSTR title, DWORD style, int x, int y,
+                                   int width, int height, HWND parent, HANDLE menu, HINSTANCE inst, LPVOID param)
+{
+    CLASS *c;
+    WND *w;
+    Window xw;
+    XClassHint hint;
+    XWMHints hints;
+    Atom del;
+    long pid = getpid();
+    QUEUE *q = ThreadQueue();
+
+    (void)exStyle; (void)menu; (void)inst; (void)param;
+    pthread_mutex_lock(&g_lock);
+    for (c = g_classes; c != NULL && strcmp(c->name, className) != 0; c = c->next) ;
+    if (c == NULL || XDpy() == NULL) {
+        pthread_mutex_unlock(&g_lock);
+        return NULL;
+    }
+    if (width <= 0) width = 1;
+    if (height <= 0) height = 1;
+    xw = XCreateSimpleWindow(XDpy(), parent ? (Window)parent : Root(), x, y, width, height, 0,
+                             BlackPixel(XDpy(), DefaultScreen(XDpy())), WhitePixel(XDpy(), DefaultScreen(XDpy())));
+    hint.res_name = hint.res_class = (char *)className;
+    XSetClassHint(XDpy(), xw, &hint);
+    if (title) {
+        XStoreName(XDpy(), xw, title);
+        XChangeProperty(XDpy(), xw, XAtom("_NET_WM_NAME"), XAtom("UTF8_STRING"), 8, PropModeReplace,
+                        (const unsigned char *)title, (int)strlen(title));
+    }
+    XChangeProperty(XDpy(), xw, XAtom("_NET_WM_PID"), XA_CARDINAL, 32, PropModeReplace, (unsigned char *)&pid, 1);
+    hints.flags = InputHint;
+    hints.input = False;
+    XSetWMHints(XDpy(), xw, &hints);
+    del = XAtom("WM_DELETE_WINDOW");
+    XSetWMProtocols(XDpy(), xw, &del, 1);
+    XSelectInput(XDpy(), xw, ExposureMask | ButtonPressMask | ButtonReleaseMask | PointerMotionMask | StructureNotifyMask);
+    w = calloc(1, sizeof(WND));
+    w->hwnd = (HWND)xw;
+    w->proc = c->proc;
+    w->queue = q;
+    w->style = (LONG)style;
+    w->width = width;
+    w->height = height;
+    w->next = g_wnds;
+    g_wnds = w;
+    pthread_mutex_unlock(&g_lock);
+
+    CallProc(w->proc, w->hwnd, WM_CREATE, 0, 0);
+    if (style & WS_VISIBLE) {
+        pthread_mutex_lock(&g_lock);
+        XMapRaised(XDpy(), xw);
+        XFlush(XDpy());
+        pthread_mutex_unlock(&g_lock);
+    }
+    return w->hwnd;
+}
+
+EXPORT BOOL WINAPI DestroyWindow(HWND hwnd)
+{
+    WND *w, **pw;
+    WNDPROC proc;
+
+    pthread_mutex_lock(&g_lock);
+    w = FindWnd(hwnd);
+    proc = w ? w->proc : NULL;
+    pthread_mutex_unlock(&g_lock);
+    if (proc == NULL) {
+        return FALSE;
+    }
+    CallProc(proc, hwnd, WM_DESTROY, 0, 0);
+    pthread_mutex_lock(&g_lock);
+    for (pw = &g_wnds; *pw != NULL; ) {
+        if ((*pw)->hwnd == hwnd || XParent((Window)(*pw)->hwnd) == (Window)hwnd) {
+            w = *pw;
+            *pw = w->next;
+            free(w);
+        } else {
+            pw = &(*pw)->next;
+        }
+    }
+    XDestroyWindow(XDpy(), (Window)hwnd);
+    XFlush(XDpy());
+    pthread_mutex_unlock(&g_lock);
+    return TRUE;
+}
+
+/* X events of the program's windows become messages in their threads' queues. */
+static void PumpXEvents(void)
+{
+    XEvent ev;
+    WND *w;
+
+    while (XDpy() != NULL && XPending(XDpy()) > 0) {
+        XNextEvent(XDpy(), &ev);
+        if ((w = FindWnd((HWND)ev.xany.window)) == NULL) {
+            continue;
+        }
+        switch (ev.type) {
+        case Expose:
+            w->invalid = TRUE;
+            break;
+        case ButtonPress:
+        case ButtonRelease:
+            if (ev.xbutton.button == Button1 || ev.xbutton.button == Button3) {
+                UINT msg = ev.xbutton.button == Button1 ? WM_LBUTTONDOWN : WM_RBUTTONDOWN;
+                QueuePost(w->queue, w->hwnd, ev.type == ButtonPress ? msg : msg + 1, 0,
+                          (LPARAM)((ev.xbutton.x & 0xFFFF) | ((ev.xbutton.y & 0xFFFF) << 16)));
+            }
+            break;
+        case MotionNotify:
+            QueuePost(w->queue, w->hwnd, WM_MOUSEMOVE, 0, (LPARAM)((ev.xmotion.x & 0xFFFF) | ((ev.xmotion.y & 0xFFFF) << 16)));
+            break;
+        case ConfigureNotify:
+            if (ev.xconfigure.width != w->width || ev.xconfigure.height != w->height) {
+                w->width = ev.xconfigure.width;
+                w->height = ev.xconfigure.height;
+                QueuePost(w->queue, w->hwnd, WM_SIZE, 0, (LPARAM)((w->width & 0xFFFF) | ((w->height & 0xFFFF) << 16)));
+            }
+            break;
+        case ClientMessage:
+            if ((Atom)ev.xclient.data.l[0] == XAtom("WM_DELETE_WINDOW")) {
+                QueuePost(w->queue, w->hwnd, WM_CLOSE, 0, 0);
+            }
+            break;
+        }
+    }
+}
+
+/* Runs the messages other threads sent to this thread's windows. */
+static void RunSent(QUEUE *q)
+{
+    SENT *s;
+    WND *w;
+    WNDPROC proc;
+
+    pthread_mutex_lock(&g_lock);
+    while ((s = q->sent) != NULL) {
+        q->sent = s->next;
+        w = FindWnd(s->hwnd);
+        proc = w ? w->proc : NULL;
+        pthread_mutex_unlock(&g_lock);
+        s->result = proc ? CallProc(proc, s->hwnd, s->msg, s->wParam, s->lParam) : 0;
+        pthread_mutex_lock(&g_lock);
+        s->done = TRUE;
+        pthread_cond_broadcast(&g_cond);
+    }
+    pthread_mutex_unlock(&g_lock);
+}
+
 /* A message for a window of another program: WM_CLOSE asks it to close (WM_DELETE_WINDOW, else
  * its connection is closed), WM_QUIT closes its connection. */
 static void ForeignMessage(HWND hwnd, UINT msg)
@@ -365,25 +589,68 @@ static void ForeignMessage(HWND hwnd, UINT msg)
 
 EXPORT BOOL WINAPI PostMessage(HWND hwnd, UINT msg, WPARAM wParam, LPARAM lParam)
 {
+    WND *w;
+    QUEUE *q = NULL;
+
     if (hwnd == NULL) {
-        QueuePost(ThreadQueue(), hwnd, msg, wParam, lParam);
+        q = ThreadQueue();
     } else {
         pthread_mutex_lock(&g_lock);
-        ForeignMessage(hwnd, msg);
+        if ((w = FindWnd(hwnd)) != NULL) {
+            q = w->queue;
+        } else {
+            ForeignMessage(hwnd, msg);
+        }
         pthread_mutex_unlock(&g_lock);
+    }
+    if (q != NULL) {
+        QueuePost(q, hwnd, msg, wParam, lParam);
     }
     return TRUE;
 }
 
+/* To a window of this thread the procedure runs at once; from another thread the message waits
+ * for the window's thread, which runs it when it next looks at its queue. */
 EXPORT LRESULT WINAPI SendMessage(HWND hwnd, UINT msg, WPARAM wParam, LPARAM lParam)
 {
-    (void)wParam; (void)lParam;
-    if (hwnd != NULL) {
-        pthread_mutex_lock(&g_lock);
+    QUEUE *q = ThreadQueue();
+    WND *w;
+    WNDPROC proc = NULL;
+    SENT s, **ps;
+    struct timespec ts;
+
+    if (hwnd == NULL) {
+        return 0;
+    }
+    pthread_mutex_lock(&g_lock);
+    if ((w = FindWnd(hwnd)) == NULL) {
         ForeignMessage(hwnd, msg);
         pthread_mutex_unlock(&g_lock);
+        return 0;
     }
-    return 0;
+    if (w->queue == q) {
+        proc = w->proc;
+        pthread_mutex_unlock(&g_lock);
+        return CallProc(proc, hwnd, msg, wParam, lParam);
+    }
+    memset(&s, 0, sizeof(s));
+    s.hwnd = hwnd; s.msg = msg; s.wParam = wParam; s.lParam = lParam;
+    for (ps = &w->queue->sent; *ps != NULL; ps = &(*ps)->next) ;
+    *ps = &s;
+    pthread_cond_broadcast(&g_cond);
+    while (!s.done) {
+        pthread_mutex_unlock(&g_lock);
+        RunSent(q);
+        pthread_mutex_lock(&g_lock);
+        if (!s.done) {
+            clock_gettime(CLOCK_REALTIME, &ts);
+            ts.tv_nsec += 10000000;
+            if (ts.tv_nsec >= 1000000000) { ts.tv_sec++; ts.tv_nsec -= 1000000000; }
+            pthread_cond_timedwait(&g_cond, &g_lock, &ts);
+        }
+    }
+    pthread_mutex_unlock(&g_lock);
+    return s.result;
 }
 
 EXPORT void WINAPI PostQuitMessage(int nExitCode)
@@ -411,8 +678,11 @@ EXPORT BOOL WINAPI PeekMessage(LPMSG lpMsg, HWND hwnd, UINT min, UINT max, UINT 
     TIMER *t;
     uint64_t now = NowMs();
     BOOL found = FALSE;
+    WND *w;
 
+    RunSent(q);
     pthread_mutex_lock(&g_lock);
+    PumpXEvents();
     for (m = q->head; m != NULL; prev = m, m = m->next) {
         if (Matches(&m->msg, hwnd, min, max)) {
             *lpMsg = m->msg;
@@ -431,6 +701,13 @@ EXPORT BOOL WINAPI PeekMessage(LPMSG lpMsg, HWND hwnd, UINT min, UINT max, UINT 
         lpMsg->wParam = (WPARAM)q->quitCode;
         if (remove & PM_REMOVE) q->quit = FALSE;
         found = TRUE;
+    }
+    for (w = g_wnds; !found && w != NULL; w = w->next) {
+        MSG pm = { w->hwnd, WM_PAINT, 0, 0, (DWORD)now, { 0, 0 } };
+        if (w->queue == q && w->invalid && Matches(&pm, hwnd, min, max)) {
+            *lpMsg = pm;
+            found = TRUE;
+        }
     }
     for (t = q->timers; !found && t != NULL; t = t->next) {
         MSG tm = { t->hwnd, WM_TIMER, t->id, (LPARAM)t->proc, (DWORD)now, { 0, 0 } };
@@ -452,15 +729,32 @@ EXPORT BOOL WINAPI TranslateMessage(const MSG *lpMsg)
 
 EXPORT LRESULT WINAPI DispatchMessage(const MSG *lpMsg)
 {
+    WND *w;
+    WNDPROC proc;
+
     if (lpMsg->message == WM_TIMER && lpMsg->lParam != 0) {
         ((TIMERPROC)lpMsg->lParam)(lpMsg->hwnd, WM_TIMER, lpMsg->wParam, lpMsg->time);
+        return 0;
     }
-    return 0;
+    pthread_mutex_lock(&g_lock);
+    w = FindWnd(lpMsg->hwnd);
+    proc = w ? w->proc : NULL;
+    pthread_mutex_unlock(&g_lock);
+    return proc ? CallProc(proc, lpMsg->hwnd, lpMsg->message, lpMsg->wParam, lpMsg->lParam) : 0;
 }
 
 EXPORT LRESULT WINAPI DefWindowProc(HWND hwnd, UINT msg, WPARAM wParam, LPARAM lParam)
 {
-    (void)hwnd; (void)msg; (void)wParam; (void)lParam;
+    WND *w;
+
+    (void)wParam; (void)lParam;
+    if (msg == WM_CLOSE) {
+        DestroyWindow(hwnd);
+    } else if (msg == WM_PAINT) {
+        pthread_mutex_lock(&g_lock);
+        if ((w = FindWnd(hwnd)) != NULL) w->invalid = FALSE;
+        pthread_mutex_unlock(&g_lock);
+    }
     return 0;
 }
 
@@ -564,8 +858,12 @@ EXPORT LONG WINAPI GetWindowLong(HWND hwnd, int index)
     XWindowAttributes a;
     LONG style = 0;
 
+    WND *w;
+
     pthread_mutex_lock(&g_lock);
-    if (index == GWL_STYLE && XExists((Window)hwnd, &a)) {
+    if (index == GWL_STYLE && (w = FindWnd(hwnd)) != NULL && XExists((Window)hwnd, &a)) {
+        style = (w->style & ~WS_VISIBLE) | (a.map_state == IsViewable ? WS_VISIBLE : 0);
+    } else if (index == GWL_STYLE && XExists((Window)hwnd, &a)) {
         if (a.map_state == IsViewable) style |= WS_VISIBLE;
         if ((Window)hwnd != Root() && XParent((Window)hwnd) != Root()) style |= WS_CHILD;
         else style |= WS_CAPTION | WS_SYSMENU | WS_THICKFRAME;
@@ -1088,4 +1386,83 @@ EXPORT BOOL WINAPI SetKeyboardState(const BYTE *state)
 {
     (void)state;
     return TRUE;
+}
+
+/* ------------------------------------------------------------------------------------------
+ * Low-level mouse hook: the pointer is watched, and each move or button change is handed to
+ * the hook procedure.
+ * ---------------------------------------------------------------------------------------- */
+typedef struct HOOK { HOOKPROC proc; BOOL stop; pthread_t thread; } HOOK;
+
+static void *MouseHookThread(void *arg)
+{
+    HOOK *h = arg;
+    Window r, c;
+    int rx, ry, wx, wy, lastX = -1, lastY = -1;
+    unsigned int mask, lastMask = 0;
+    MSLLHOOKSTRUCT info;
+    static const struct { unsigned int mask; WPARAM down; } buttons[] = {
+        { Button1Mask, WM_LBUTTONDOWN }, { Button3Mask, WM_RBUTTONDOWN },
+    };
+    size_t i;
+
+    while (!h->stop) {
+        pthread_mutex_lock(&g_lock);
+        mask = lastMask;
+        rx = lastX; ry = lastY;
+        if (XDpy() != NULL) {
+            XQueryPointer(XDpy(), Root(), &r, &c, &rx, &ry, &wx, &wy, &mask);
+        }
+        pthread_mutex_unlock(&g_lock);
+        memset(&info, 0, sizeof(info));
+        info.pt.x = rx;
+        info.pt.y = ry;
+        if (lastX >= 0 && (rx != lastX || ry != lastY)) {
+            h->proc(HC_ACTION, WM_MOUSEMOVE, (LPARAM)&info);
+        }
+        for (i = 0; i < sizeof(buttons) / sizeof(buttons[0]); i++) {
+            if ((mask ^ lastMask) & buttons[i].mask) {
+                h->proc(HC_ACTION, (mask & buttons[i].mask) ? buttons[i].down : buttons[i].down + 1, (LPARAM)&info);
+            }
+        }
+        lastX = rx; lastY = ry; lastMask = mask;
+        usleep(20000);
+    }
+    return NULL;
+}
+
+EXPORT HHOOK WINAPI SetWindowsHookExA(int idHook, HOOKPROC proc, HINSTANCE hmod, DWORD threadId)
+{
+    HOOK *h;
+
+    (void)hmod; (void)threadId;
+    if (idHook != WH_MOUSE_LL || proc == NULL) {
+        return NULL;
+    }
+    h = calloc(1, sizeof(HOOK));
+    h->proc = proc;
+    if (pthread_create(&h->thread, NULL, MouseHookThread, h) != 0) {
+        free(h);
+        return NULL;
+    }
+    return (HHOOK)h;
+}
+
+EXPORT BOOL WINAPI UnhookWindowsHookEx(HHOOK hook)
+{
+    HOOK *h = (HOOK *)hook;
+
+    if (h == NULL) {
+        return FALSE;
+    }
+    h->stop = TRUE;
+    pthread_join(h->thread, NULL);
+    free(h);
+    return TRUE;
+}
+
+EXPORT LRESULT WINAPI CallNextHookEx(HHOOK hook, int nCode, WPARAM wParam, LPARAM lParam)
+{
+    (void)hook; (void)nCode; (void)wParam; (void)lParam;
+    return 0;
 }

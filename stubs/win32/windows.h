@@ -37,6 +37,9 @@ typedef HANDLE HWND;
 typedef HANDLE HINSTANCE;
 typedef HANDLE HMODULE;
 typedef HANDLE HDC;
+typedef HANDLE HHOOK;
+
+#define MAX_PATH 260
 
 #define TRUE 1
 #define FALSE 0
@@ -63,6 +66,37 @@ typedef struct tagPAINTSTRUCT {
 } PAINTSTRUCT, *LPPAINTSTRUCT;
 
 typedef LRESULT (CALLBACK *WNDPROC)(HWND, UINT, WPARAM, LPARAM);
+typedef LRESULT (CALLBACK *HOOKPROC)(int, WPARAM, LPARAM);
+
+typedef struct tagWNDCLASSA {
+    UINT style;
+    WNDPROC lpfnWndProc;
+    int cbClsExtra;
+    int cbWndExtra;
+    HINSTANCE hInstance;
+    HANDLE hIcon;
+    HANDLE hCursor;
+    HANDLE hbrBackground;
+    LPCSTR lpszMenuName;
+    LPCSTR lpszClassName;
+} WNDCLASSA;
+
+typedef struct tagMSLLHOOKSTRUCT {
+    POINT pt;
+    DWORD mouseData;
+    DWORD flags;
+    DWORD time;
+    uintptr_t dwExtraInfo;
+} MSLLHOOKSTRUCT;
+
+typedef struct _OSVERSIONINFOA {
+    DWORD dwOSVersionInfoSize;
+    DWORD dwMajorVersion;
+    DWORD dwMinorVersion;
+    DWORD dwBuildNumber;
+    DWORD dwPlatformId;
+    CHAR szCSDVersion[128];
+} OSVERSIONINFOA;
 typedef void (CALLBACK *TIMERPROC)(HWND, UINT, UINT_PTR, DWORD);
 
 /* messages */
@@ -78,10 +112,16 @@ typedef void (CALLBACK *TIMERPROC)(HWND, UINT, UINT_PTR, DWORD);
 #define WM_MOUSEMOVE     0x0200
 #define WM_LBUTTONDOWN   0x0201
 #define WM_LBUTTONUP     0x0202
+#define WM_RBUTTONDOWN   0x0204
+#define WM_RBUTTONUP     0x0205
 #define WM_USER          0x0400
 
 #define PM_NOREMOVE      0x0000
 #define PM_REMOVE        0x0001
+
+/* hooks */
+#define WH_MOUSE_LL      14
+#define HC_ACTION        0
 
 /* GetWindow */
 #define GW_HWNDFIRST     0
@@ -143,10 +183,16 @@ int WINAPI GetClassNameA(HWND hwnd, LPSTR buf, int n);
 int WINAPI GetWindowTextA(HWND hwnd, LPSTR buf, int n);
 DWORD WINAPI GetWindowThreadProcessId(HWND hwnd, LPDWORD pid);
 BOOL WINAPI MessageBeep(UINT type);
+WORD WINAPI RegisterClassA(const WNDCLASSA *wc);
+HWND WINAPI CreateWindowExA(DWORD exStyle, LPCSTR className, LPCSTR title, DWORD style, int x, int y,
+                            int width, int height, HWND parent, HANDLE menu, HINSTANCE inst, LPVOID param);
+BOOL WINAPI DestroyWindow(HWND hwnd);
+HHOOK WINAPI SetWindowsHookExA(int idHook, HOOKPROC proc, HINSTANCE hmod, DWORD threadId);
+BOOL WINAPI UnhookWindowsHookEx(HHOOK hook);
+LRESULT WINAPI CallNextHookEx(HHOOK hook, int nCode, WPARAM wParam, LPARAM lParam);
 
 /* kernel32 */
 DWORD WINAPI GetCurrentThreadId(void);
-void WINAPI Sleep(DWORD ms);
-DWORD WINAPI GetTickCount(void);
+BOOL WINAPI GetVersionExA(OSVERSIONINFOA *vi);
 
 #endif
