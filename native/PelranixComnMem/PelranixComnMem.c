@@ -2,8 +2,8 @@
  * PelranixComnMem.c -- PelranixComnMem.dll: named shared memory between two processes.
  *
  * One POSIX shared-memory block per id, with a buffer each way. The first process to create
- * the id is side 0 (it writes buffer 0 and reads buffer 1, sized as it asks); the second is
- * side 1 and uses them the other way round. A written text stays until the other side reads
+ * the id is side 0 (it writes buffer 0 and reads buffer 1, sized as it asks, 10 KB for a size
+ * of 0); the second is side 1 and uses them the other way round. A written text stays until the other side reads
  * it; a process-shared mutex guards the block.
  */
 #define _GNU_SOURCE
@@ -25,6 +25,7 @@
 #define PELRANIX_COMNMEM_RESULT_READWAIT  2
 
 #define MAX_HANDLE 16
+#define DEFAULT_MEMSIZE (1024 * 10)     /* PELRANIX_CMEM_WIDESIZE, for a size given as 0 */
 
 typedef struct {
     pthread_mutex_t lock;
@@ -109,9 +110,11 @@ EXPORT int WINAPI PelranixMemCreateEx(LPCSTR id, int memSize1, int memSize2)
     size_t mapSize;
     int handler, fd, i, created = 0;
 
-    if (!g_bInit || id == NULL || memSize1 <= 0 || memSize2 <= 0) {
+    if (!g_bInit || id == NULL || memSize1 < 0 || memSize2 < 0) {
         return -1;
     }
+    if (memSize1 == 0) memSize1 = DEFAULT_MEMSIZE;
+    if (memSize2 == 0) memSize2 = DEFAULT_MEMSIZE;
     pthread_mutex_lock(&g_lock);
     for (handler = 0; handler < MAX_HANDLE && g_Mem[handler].head != NULL; handler++) ;
     if (handler == MAX_HANDLE) {

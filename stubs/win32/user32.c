@@ -28,6 +28,7 @@
 #include <X11/extensions/XTest.h>
 #include <X11/extensions/XRes.h>
 #include "windows.h"
+#include "x11.h"
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -61,6 +62,10 @@ static Display *XDpy(void)
     }
     return g_dpy;
 }
+
+Display *X11Display(void) { return XDpy(); }
+void X11Lock(void) { pthread_mutex_lock(&g_lock); }
+void X11Unlock(void) { pthread_mutex_unlock(&g_lock); }
 
 static Atom XAtom(const char *name)
 {
@@ -1246,12 +1251,16 @@ static KeyCode VkToKeycode(BYTE vk)
     return sym == NoSymbol ? 0 : XKeysymToKeycode(XDpy(), sym);
 }
 
+/* Keys this program has pressed: the keyboard hook reports them as injected. */
+static BOOL g_injected[256];
+
 static void KeyEvent(BYTE vk, DWORD flags)
 {
     KeyCode code;
 
     pthread_mutex_lock(&g_lock);
     if (XDpy() != NULL && (code = VkToKeycode(vk)) != 0) {
+        g_injected[vk] = TRUE;
         XTestFakeKeyEvent(XDpy(), code, (flags & KEYEVENTF_KEYUP) ? False : True, CurrentTime);
         XSync(XDpy(), False);
     }
@@ -1431,17 +1440,52 @@ static void *MouseHookThread(void *arg)
     return NULL;
 }
 
+/* Low-level keyboard hook: the key map is watched, and each key that goes down or up is handed
+ * to the hook procedure, flagged as injected when this program pressed it. */
+static void *KeyboardHookThread(void *arg)
+{
+    HOOK *h = arg;
+    char keys[32];
+    unsigned int mask;
+    BOOL last[256], down[256], injected[256], ok;
+    KBDLLHOOKSTRUCT info;
+    int vk;
+
+    memset(last, 0, sizeof(last));
+    while (!h->stop) {
+        pthread_mutex_lock(&g_lock);
+        ok = ReadKeys(keys, &mask);
+        for (vk = 0; vk < 256; vk++) {
+            down[vk] = ok && vk >= 8 && VkToKeysym((BYTE)vk) != NoSymbol && VkDown(keys, mask, (BYTE)vk);
+            injected[vk] = g_injected[vk];
+            if (last[vk] && !down[vk]) g_injected[vk] = FALSE;
+        }
+        pthread_mutex_unlock(&g_lock);
+        for (vk = 0; vk < 256; vk++) {
+            if (down[vk] != last[vk]) {
+                memset(&info, 0, sizeof(info));
+                info.vkCode = (DWORD)vk;
+                info.flags = injected[vk] ? LLKHF_INJECTED : 0;
+                h->proc(HC_ACTION, down[vk] ? WM_KEYDOWN : WM_KEYUP, (LPARAM)&info);
+                last[vk] = down[vk];
+            }
+        }
+        usleep(20000);
+    }
+    return NULL;
+}
+
 EXPORT HHOOK WINAPI SetWindowsHookExA(int idHook, HOOKPROC proc, HINSTANCE hmod, DWORD threadId)
 {
     HOOK *h;
 
     (void)hmod; (void)threadId;
-    if (idHook != WH_MOUSE_LL || proc == NULL) {
+    if ((idHook != WH_MOUSE_LL && idHook != WH_KEYBOARD_LL) || proc == NULL) {
         return NULL;
     }
     h = calloc(1, sizeof(HOOK));
     h->proc = proc;
-    if (pthread_create(&h->thread, NULL, MouseHookThread, h) != 0) {
+    if (pthread_create(&h->thread, NULL, idHook == WH_MOUSE_LL ? MouseHookThread : KeyboardHookThread, h) != 0) {
         free(h);
         return NULL;
     }
@@ -1465,4 +1509,160 @@ EXPORT LRESULT WINAPI CallNextHookEx(HHOOK hook, int nCode, WPARAM wParam, LPARA
 {
     (void)hook; (void)nCode; (void)wParam; (void)lParam;
     return 0;
+}
+
+/* ------------------------------------------------------------------------------------------
+ * Geometry and painting of the program's windows
+ * ---------------------------------------------------------------------------------------- */
+EXPORT BOOL WINAPI MoveWindow(HWND hwnd, int x, int y, int width, int height, BOOL repaint)
+{
+    WND *w;
+
+    pthread_mutex_lock(&g_lock);
+    if (XExists((Window)hwnd, NULL)) {
+        XMoveResizeWindow(XDpy(), (Window)hwnd, x, y, width > 0 ? width : 1, height > 0 ? height : 1);
+        if (repaint && (w = FindWnd(hwnd)) != NULL) {
+            w->invalid = TRUE;
+        }
+        XFlush(XDpy());
+    }
+    pthread_mutex_unlock(&g_lock);
+    return TRUE;
+}
+
+EXPORT BOOL WINAPI GetClientRect(HWND hwnd, LPRECT rc)
+{
+    XWindowAttributes a;
+    BOOL r;
+
+    pthread_mutex_lock(&g_lock);
+    r = XExists((Window)hwnd, &a);
+    rc->left = rc->top = 0;
+    rc->right = r ? a.width : 0;
+    rc->bottom = r ? a.height : 0;
+    pthread_mutex_unlock(&g_lock);
+    return r;
+}
+
+EXPORT BOOL WINAPI InvalidateRect(HWND hwnd, const RECT *rc, BOOL erase)
+{
+    WND *w;
+
+    (void)rc; (void)erase;
+    pthread_mutex_lock(&g_lock);
+    if ((w = FindWnd(hwnd)) != NULL) {
+        w->invalid = TRUE;
+        pthread_cond_broadcast(&g_cond);
+    }
+    pthread_mutex_unlock(&g_lock);
+    return w != NULL;
+}
+
+EXPORT BOOL WINAPI GetUpdateRect(HWND hwnd, LPRECT rc, BOOL erase)
+{
+    WND *w;
+    BOOL invalid;
+
+    (void)erase;
+    pthread_mutex_lock(&g_lock);
+    w = FindWnd(hwnd);
+    invalid = w != NULL && w->invalid;
+    pthread_mutex_unlock(&g_lock);
+    if (rc) {
+        GetClientRect(hwnd, rc);
+    }
+    return invalid;
+}
+
+EXPORT BOOL WINAPI UpdateWindow(HWND hwnd)
+{
+    if (GetUpdateRect(hwnd, NULL, FALSE)) {
+        SendMessage(hwnd, WM_PAINT, 0, 0);
+    }
+    return TRUE;
+}
+
+EXPORT HDC WINAPI GetDC(HWND hwnd)
+{
+    HDC hdc;
+
+    pthread_mutex_lock(&g_lock);
+    hdc = XExists((Window)hwnd, NULL) ? X11CreateDC((Window)hwnd) : NULL;
+    pthread_mutex_unlock(&g_lock);
+    return hdc;
+}
+
+EXPORT int WINAPI ReleaseDC(HWND hwnd, HDC hdc)
+{
+    (void)hwnd;
+    pthread_mutex_lock(&g_lock);
+    X11DeleteDC(hdc);
+    pthread_mutex_unlock(&g_lock);
+    return 1;
+}
+
+EXPORT HDC WINAPI BeginPaint(HWND hwnd, LPPAINTSTRUCT ps)
+{
+    WND *w;
+
+    memset(ps, 0, sizeof(*ps));
+    pthread_mutex_lock(&g_lock);
+    if ((w = FindWnd(hwnd)) != NULL) {
+        w->invalid = FALSE;
+    }
+    pthread_mutex_unlock(&g_lock);
+    GetClientRect(hwnd, &ps->rcPaint);
+    ps->hdc = GetDC(hwnd);
+    return ps->hdc;
+}
+
+EXPORT BOOL WINAPI EndPaint(HWND hwnd, const PAINTSTRUCT *ps)
+{
+    ReleaseDC(hwnd, ps->hdc);
+    return TRUE;
+}
+
+EXPORT BOOL WINAPI GetCursorPos(POINT *pt)
+{
+    Window r, c;
+    int wx, wy;
+    unsigned int mask;
+    BOOL ok = FALSE;
+
+    pthread_mutex_lock(&g_lock);
+    if (XDpy() != NULL) {
+        ok = XQueryPointer(XDpy(), Root(), &r, &c, (int *)&pt->x, (int *)&pt->y, &wx, &wy, &mask);
+    }
+    pthread_mutex_unlock(&g_lock);
+    return ok;
+}
+
+/* The deepest window under the point (screen coordinates). */
+EXPORT HWND WINAPI WindowFromPoint(POINT pt)
+{
+    Window from, child, found = 0;
+    int x, y;
+
+    pthread_mutex_lock(&g_lock);
+    if (XDpy() != NULL) {
+        from = Root();
+        while (XTranslateCoordinates(XDpy(), Root(), from, pt.x, pt.y, &x, &y, &child) && child != 0) {
+            found = from = child;
+        }
+    }
+    pthread_mutex_unlock(&g_lock);
+    return (HWND)found;
+}
+
+EXPORT int WINAPI GetSystemMetrics(int index)
+{
+    int r = 0;
+
+    pthread_mutex_lock(&g_lock);
+    if (XDpy() != NULL) {
+        if (index == SM_CXSCREEN) r = DisplayWidth(XDpy(), DefaultScreen(XDpy()));
+        if (index == SM_CYSCREEN) r = DisplayHeight(XDpy(), DefaultScreen(XDpy()));
+    }
+    pthread_mutex_unlock(&g_lock);
+    return r;
 }

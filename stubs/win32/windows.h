@@ -38,6 +38,16 @@ typedef HANDLE HINSTANCE;
 typedef HANDLE HMODULE;
 typedef HANDLE HDC;
 typedef HANDLE HHOOK;
+typedef HANDLE HBRUSH;
+typedef HANDLE HFONT;
+typedef DWORD COLORREF;
+
+#define RGB(r, g, b)   ((COLORREF)(((BYTE)(r)) | ((WORD)((BYTE)(g)) << 8) | (((DWORD)(BYTE)(b)) << 16)))
+#define GetRValue(c)   ((BYTE)(c))
+#define GetGValue(c)   ((BYTE)((c) >> 8))
+#define GetBValue(c)   ((BYTE)((c) >> 16))
+#define LOWORD(l)      ((WORD)((uintptr_t)(l) & 0xFFFF))
+#define HIWORD(l)      ((WORD)(((uintptr_t)(l) >> 16) & 0xFFFF))
 
 #define MAX_PATH 260
 
@@ -89,6 +99,30 @@ typedef struct tagMSLLHOOKSTRUCT {
     uintptr_t dwExtraInfo;
 } MSLLHOOKSTRUCT;
 
+/* imm32 */
+typedef HANDLE HIMC;
+typedef HANDLE HKL;
+#define GCL_CONVERSION   1
+#define IME_CAND_READ    1
+typedef struct tagCANDIDATELIST {
+    DWORD dwSize;
+    DWORD dwStyle;
+    DWORD dwCount;
+    DWORD dwSelection;
+    DWORD dwPageStart;
+    DWORD dwPageSize;
+    DWORD dwOffset[1];
+} CANDIDATELIST, *LPCANDIDATELIST;
+DWORD WINAPI ImmGetConversionListA(HKL hkl, HIMC himc, LPCSTR src, LPCANDIDATELIST dst, DWORD len, UINT flag);
+
+typedef struct tagKBDLLHOOKSTRUCT {
+    DWORD vkCode;
+    DWORD scanCode;
+    DWORD flags;
+    DWORD time;
+    uintptr_t dwExtraInfo;
+} KBDLLHOOKSTRUCT;
+
 typedef struct _OSVERSIONINFOA {
     DWORD dwOSVersionInfoSize;
     DWORD dwMajorVersion;
@@ -108,6 +142,9 @@ typedef void (CALLBACK *TIMERPROC)(HWND, UINT, UINT_PTR, DWORD);
 #define WM_CLOSE         0x0010
 #define WM_QUIT          0x0012
 #define WM_ERASEBKGND    0x0014
+#define WM_KEYDOWN       0x0100
+#define WM_KEYUP         0x0101
+#define WM_SYSKEYDOWN    0x0104
 #define WM_TIMER         0x0113
 #define WM_MOUSEMOVE     0x0200
 #define WM_LBUTTONDOWN   0x0201
@@ -119,8 +156,20 @@ typedef void (CALLBACK *TIMERPROC)(HWND, UINT, UINT_PTR, DWORD);
 #define PM_NOREMOVE      0x0000
 #define PM_REMOVE        0x0001
 
+/* drawing */
+#define DT_CENTER        0x0001
+#define DT_VCENTER       0x0004
+#define DT_SINGLELINE    0x0020
+#define TRANSPARENT      1
+#define FW_NORMAL        400
+#define FW_BOLD          700
+#define SM_CXSCREEN      0
+#define SM_CYSCREEN      1
+
 /* hooks */
+#define WH_KEYBOARD_LL   13
 #define WH_MOUSE_LL      14
+#define LLKHF_INJECTED   0x00000010
 #define HC_ACTION        0
 
 /* GetWindow */
@@ -165,6 +214,7 @@ typedef void (CALLBACK *TIMERPROC)(HWND, UINT, UINT_PTR, DWORD);
 #define VK_LBUTTON 0x01
 #define VK_RBUTTON 0x02
 #define VK_MBUTTON 0x04
+#define VK_BACK    0x08
 
 /* user32 */
 LRESULT WINAPI SendMessage(HWND hwnd, UINT msg, WPARAM wParam, LPARAM lParam);
@@ -183,10 +233,35 @@ int WINAPI GetClassNameA(HWND hwnd, LPSTR buf, int n);
 int WINAPI GetWindowTextA(HWND hwnd, LPSTR buf, int n);
 DWORD WINAPI GetWindowThreadProcessId(HWND hwnd, LPDWORD pid);
 BOOL WINAPI MessageBeep(UINT type);
+BOOL WINAPI keybd_event(BYTE vk, BYTE scan, DWORD flags, uintptr_t extra);
+HWND WINAPI GetParent(HWND hwnd);
 WORD WINAPI RegisterClassA(const WNDCLASSA *wc);
 HWND WINAPI CreateWindowExA(DWORD exStyle, LPCSTR className, LPCSTR title, DWORD style, int x, int y,
                             int width, int height, HWND parent, HANDLE menu, HINSTANCE inst, LPVOID param);
 BOOL WINAPI DestroyWindow(HWND hwnd);
+BOOL WINAPI ShowWindow(HWND hwnd, int cmd);
+BOOL WINAPI MoveWindow(HWND hwnd, int x, int y, int width, int height, BOOL repaint);
+BOOL WINAPI GetClientRect(HWND hwnd, LPRECT rc);
+BOOL WINAPI InvalidateRect(HWND hwnd, const RECT *rc, BOOL erase);
+BOOL WINAPI UpdateWindow(HWND hwnd);
+HDC WINAPI BeginPaint(HWND hwnd, LPPAINTSTRUCT ps);
+BOOL WINAPI EndPaint(HWND hwnd, const PAINTSTRUCT *ps);
+HDC WINAPI GetDC(HWND hwnd);
+int WINAPI ReleaseDC(HWND hwnd, HDC hdc);
+BOOL WINAPI GetCursorPos(POINT *pt);
+HWND WINAPI WindowFromPoint(POINT pt);
+int WINAPI GetSystemMetrics(int index);
+HBRUSH WINAPI CreateSolidBrush(COLORREF color);
+HFONT WINAPI CreateFontA(int height, int width, int escapement, int orientation, int weight, DWORD italic,
+                         DWORD underline, DWORD strikeOut, DWORD charSet, DWORD outPrecision, DWORD clipPrecision,
+                         DWORD quality, DWORD pitchAndFamily, LPCSTR face);
+BOOL WINAPI DeleteObject(HANDLE obj);
+HANDLE WINAPI SelectObject(HDC hdc, HANDLE obj);
+COLORREF WINAPI SetTextColor(HDC hdc, COLORREF color);
+int WINAPI SetBkMode(HDC hdc, int mode);
+int WINAPI FillRect(HDC hdc, const RECT *rc, HBRUSH brush);
+int WINAPI FrameRect(HDC hdc, const RECT *rc, HBRUSH brush);
+int WINAPI DrawTextA(HDC hdc, LPCSTR text, int len, RECT *rc, UINT format);
 HHOOK WINAPI SetWindowsHookExA(int idHook, HOOKPROC proc, HINSTANCE hmod, DWORD threadId);
 BOOL WINAPI UnhookWindowsHookEx(HHOOK hook);
 LRESULT WINAPI CallNextHookEx(HHOOK hook, int nCode, WPARAM wParam, LPARAM lParam);
