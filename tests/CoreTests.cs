@@ -22,6 +22,7 @@ namespace Pelranix.Tests
 		public new bool OverWrite { set { base.OverWrite = value; } }
 	}
 
+	[Collection("keyboard")]
 	public class CoreTests
 	{
 		public static readonly string Bin = Path.GetDirectoryName(typeof(PelranixReadSetting).Assembly.Location);

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Pelranix.Tests
 {
+	[Collection("keyboard")]
 	public class GetActWinCSPTTests
 	{
 		private static object Field(frmMain form, string name)

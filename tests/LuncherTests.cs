@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Pelranix.Tests
 {
+	[Collection("keyboard")]
 	public class LuncherTests
 	{
 		// PelranixLuncher.xml: <command> の下に OS タグごとのコマンドと <default>

@@ -20,7 +20,7 @@ namespace Pelranix.Tests
 		public XWindow(string title)
 		{
 			process = Process.Start("xterm", "-T " + title + " -geometry 30x5");
-			for (int i = 0; i < 100 && Handle == IntPtr.Zero; i++) {
+			for (int i = 0; i < 100 && (Handle == IntPtr.Zero || !WinAPI.IsWindowVisible(Handle)); i++) {
 				Thread.Sleep(50);
 				Handle = WinAPI.FindWindowEx(IntPtr.Zero, IntPtr.Zero, null, title);
 			}

@@ -15,6 +15,7 @@
 #include <string.h>
 #include <time.h>
 #include <unistd.h>
+#include <signal.h>
 #include <sys/mman.h>
 #include <sys/stat.h>
 
@@ -31,6 +32,7 @@ typedef struct {
     pthread_mutex_t lock;
     int ready;              /* set once the creator has laid the block out */
     int used[2];            /* which sides are attached */
+    pid_t pid[2];           /* and by which process */
     int size[2];            /* buffer sizes */
     int len[2];             /* unread bytes in each buffer */
 } COMNMEM_HEADER;
@@ -172,6 +174,12 @@ EXPORT int WINAPI PelranixMemCreateEx(LPCSTR id, int memSize1, int memSize2)
         m->head->ready = 1;
     }
     Lock(m, -1);
+    /* a side whose process has ended is free again */
+    for (i = 0; i < 2; i++) {
+        if (m->head->used[i] && m->head->pid[i] != getpid() && kill(m->head->pid[i], 0) != 0 && errno == ESRCH) {
+            m->head->used[i] = 0;
+        }
+    }
     m->side = m->head->used[0] ? 1 : 0;
     if (m->head->used[m->side]) {
         Unlock(m);
@@ -181,6 +189,7 @@ EXPORT int WINAPI PelranixMemCreateEx(LPCSTR id, int memSize1, int memSize2)
         return -1;
     }
     m->head->used[m->side] = 1;
+    m->head->pid[m->side] = getpid();
     m->head->len[m->side] = 0;
     Unlock(m);
     pthread_mutex_unlock(&g_lock);

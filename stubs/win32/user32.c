@@ -54,10 +54,16 @@ static int IgnoreXError(Display *dpy, XErrorEvent *ev)
 
 static Display *XDpy(void)
 {
+    XErrorHandler current;
+
     if (g_dpy == NULL) {
         g_dpy = XOpenDisplay(NULL);
-        if (g_dpy != NULL) {
-            g_prevHandler = XSetErrorHandler(IgnoreXError);
+    }
+    if (g_dpy != NULL) {
+        /* WinForms may set its own handler later: ours goes back in front of it */
+        current = XSetErrorHandler(IgnoreXError);
+        if (current != IgnoreXError) {
+            g_prevHandler = current;
         }
     }
     return g_dpy;

@@ -39,6 +39,26 @@ namespace Pelranix.Main
 
 		public static IntPtr hInstance = Marshal.GetHINSTANCE(typeof(Program).Module);
 
+		/// <summary>
+		///	待っている Win32 のメッセージを送り、WinForms のメッセージを処理する。WM_QUIT なら false
+		/// </summary>
+		internal static bool DoEvents(out bool idle, ref int exitCode)
+		{
+			MSG msg;
+			idle = true;
+			while (PeekMessage(out msg, IntPtr.Zero, 0, 0, PM_REMOVE)) {
+				idle = false;
+				if (msg.message == WM_QUIT) {
+					exitCode = msg.wParam.ToInt32();
+					return false;
+				}
+				TranslateMessage(ref msg);
+				DispatchMessage(ref msg);
+			}
+			Application.DoEvents();
+			return true;
+		}
+
 		[STAThread]
 		static int Main(string[] args)
 		{
@@ -48,22 +68,9 @@ namespace Pelranix.Main
 			}
 
 			// Win32 のメッセージと WinForms のメッセージを WM_QUIT まで処理する
-			MSG msg;
 			int exitCode = 0;
-			bool quit = false;
-			while (!quit) {
-				bool idle = true;
-				while (PeekMessage(out msg, IntPtr.Zero, 0, 0, PM_REMOVE)) {
-					idle = false;
-					if (msg.message == WM_QUIT) {
-						exitCode = msg.wParam.ToInt32();
-						quit = true;
-						break;
-					}
-					TranslateMessage(ref msg);
-					DispatchMessage(ref msg);
-				}
-				Application.DoEvents();
+			bool idle;
+			while (DoEvents(out idle, ref exitCode)) {
 				if (idle) {
 					Thread.Sleep(10);
 				}

@@ -1,0 +1,121 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using Pelranix.CapsuleDll.Display;
+using Pelranix.CapsuleDll.Lowlevel;
+using Pelranix.Data;
+using Pelranix.Function;
+using Pelranix.Main;
+using Xunit;
+
+namespace Pelranix.Tests
+{
+	/// <summary>
+	/// The keyboard, started once for the tests as Program.Main starts it, in a folder holding a
+	/// copy of the shipped settings, layout and dictionaries.
+	/// </summary>
+	public static class Keyboard
+	{
+		private static Pelranix.Main.Pelranix started;
+
+		public static void Start()
+		{
+			if (started != null)
+				return;
+			string dir = Path.Combine(Path.GetTempPath(), "pelranix-test-" + Process.GetCurrentProcess().Id);
+			foreach (string file in Directory.GetFiles(CoreTests.Bin, "*.txt", SearchOption.AllDirectories)) {
+				string to = Path.Combine(dir, file.Substring(CoreTests.Bin.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to, true);
+			}
+			Directory.SetCurrentDirectory(dir);
+			SettingFileNames names = SettingFileNames.GetInstance();
+			names.BaseSettingFile = "PelranixSetting.txt";
+			names.MasterSettingFile = "PelranixSettingMaster.txt";
+			PelranixReadSetting.ReGetInstance();
+			started = new Pelranix.Main.Pelranix();
+			if (!started.Initialize(PelranixEnviroment.PelranixClassName))
+				throw new InvalidOperationException("the keyboard did not start");
+			Pump(500);
+		}
+
+		/// <summary>Closes the keyboard as the end of Program.Main does.</summary>
+		public static void Stop()
+		{
+			if (started != null) {
+				started.Finalize();
+				started = null;
+			}
+		}
+
+
+
+		/// <summary>Runs the keyboard's message loop for a while.</summary>
+		public static void Pump(int ms)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			int exitCode = 0;
+			bool idle;
+			do {
+				Program.DoEvents(out idle, ref exitCode);
+				System.Threading.Thread.Sleep(5);
+			} while (watch.ElapsedMilliseconds < ms);
+		}
+
+		/// <summary>Runs the keyboard's message loop until done says so, for at most 10 s.</summary>
+		public static void PumpUntil(Func<bool> done)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!done() && watch.ElapsedMilliseconds < 10000) {
+				Pump(20);
+			}
+		}
+
+		/// <summary>Runs a macro as a key's macro runs, through the main window.</summary>
+		public static void Macro(string macro)
+		{
+			IntPtr text = Marshal.StringToHGlobalAnsi(macro);
+			PelranixTools.PelranixSendMessage(2566, text, IntPtr.Zero);		// WM_PELRANIX_KEYB_MACRO_EXEC
+			Marshal.FreeHGlobal(text);
+		}
+
+		public static IntPtr Key(uint id)
+		{
+			return PelranixKeybConf.GetKeyFromID(id);
+		}
+
+		public static uint Id(IntPtr key)
+		{
+			return new PelranixKeyStructure(key).PetekeyID;
+		}
+
+		public static string Name(IntPtr key)
+		{
+			return Marshal.PtrToStringAnsi(new PelranixKeyStructure(PelranixKeybConf.GetKey(key)).PetekeyName);
+		}
+
+		public static string Reading()
+		{
+			return CapsuleDll.Predication.PelranixWordPred.GetInstance().GetReadDllYomi();
+		}
+	}
+
+	/// <summary>
+	/// Shared by every test class: the keyboard is closed after the last test, and the output the
+	/// program's finalizers write goes to the process's own output.
+	/// </summary>
+	public sealed class KeyboardFixture : IDisposable
+	{
+		public void Dispose()
+		{
+			Keyboard.Stop();
+			Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+		}
+	}
+
+	[CollectionDefinition("keyboard")]
+	public class KeyboardCollection : ICollectionFixture<KeyboardFixture>
+	{
+	}
+}
