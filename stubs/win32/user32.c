@@ -1157,10 +1157,21 @@ EXPORT BOOL WINAPI SetForegroundWindow(HWND hwnd)
     return r;
 }
 
+/* The active window of a thread that is not in front does not take the focus from the program
+ * in front, as on Windows: only the foreground window's own thread may move it. */
 EXPORT HWND WINAPI SetActiveWindow(HWND hwnd)
 {
     HWND prev = GetForegroundWindow();
-    SetForegroundWindow(hwnd);
+    WND *w;
+    BOOL own;
+
+    pthread_mutex_lock(&g_lock);
+    w = prev ? FindWnd(prev) : NULL;
+    own = w != NULL && w->queue == ThreadQueue() && FindWnd(hwnd) != NULL;
+    pthread_mutex_unlock(&g_lock);
+    if (own) {
+        SetForegroundWindow(hwnd);
+    }
     return prev;
 }
 
