@@ -201,17 +201,15 @@ EXPORT BYTE WINAPI StringToVk(LPCSTR str)
 }
 
 /* "MouseMove:x:y": the move in pixels */
-EXPORT BYTE WINAPI MouseStringToMovePos(LPCSTR str, int *x, int *y)
+EXPORT BYTE WINAPI MouseStringToMovePos(LPCSTR str, intptr_t *x, intptr_t *y)
 {
     int nx = 0, ny = 0;
     const char *p = str ? strchr(str, ':') : NULL;
+    BOOL ok = p != NULL && sscanf(p, ":%d:%d", &nx, &ny) == 2;
 
-    if (p == NULL || sscanf(p, ":%d:%d", &nx, &ny) != 2) {
-        return 0;
-    }
-    if (x) *x = nx;
-    if (y) *y = ny;
-    return 1;
+    if (x) *x = ok ? nx : 0;
+    if (y) *y = ok ? ny : 0;
+    return (BYTE)ok;
 }
 
 /* "MouseUp:10": the step in pixels, 0 when none is given */

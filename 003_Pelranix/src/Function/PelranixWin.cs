@@ -622,7 +622,7 @@ namespace Pelranix.Function
                                     // to a given position, not a click. MOUSEEVENTF_MOVE without
                                     // the absolute flag moves relative to the current position.
                                     case (byte)PelranixTools.VEC.VK_LBUTTON:    //位置指定のカーソル移動
-                                        PelranixTools.MouseStringToMovePos(code, nX, nY);
+                                        PelranixTools.MouseStringToMovePos(code, out nX, out nY);
                                         PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_MOVE, nX.ToInt32(), nY.ToInt32(), 0, IntPtr.Zero);
                                         PelranixLogOut.AddCounter(PelranixDefs.C_KEYIN, false);
                                         break;
@@ -1054,7 +1054,7 @@ namespace Pelranix.Function
             // Unlike DirectKeyPress, this does not stop or start timer 1.
             switch (VkCode){
                 case (byte)PelranixTools.VEC.VK_LBUTTON:    //位置指定のカーソル移動
-                    PelranixTools.MouseStringToMovePos(code, nX, nY);
+                    PelranixTools.MouseStringToMovePos(code, out nX, out nY);
                     PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_MOVE, nX.ToInt32(), nY.ToInt32(), 0, IntPtr.Zero);
                     PelranixLogOut.AddCounter(PelranixDefs.C_KEYIN, false);
                     break;

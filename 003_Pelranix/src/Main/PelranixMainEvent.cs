@@ -315,10 +315,10 @@ namespace Pelranix.Main
 				break;
 
 			case WM_PELRANIX_MAIN_MACRO_SIZE_CHANGE_REL:		//# macro(キーボード表示サイズ相対指定)
-				PelranixTools.PelranixPostMessage(WM_PELRANIX_MAIN_SIZE_CHANGE_REL, new IntPtr(pointer), IntPtr.Zero);
+				PelranixTools.PelranixPostMessage(WM_PELRANIX_MAIN_SIZE_CHANGE_REL, new IntPtr(Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer)))), IntPtr.Zero);
 				break;
 			case WM_PELRANIX_MAIN_MACRO_SIZE_CHANGE_ABS:		//# macro(キーボード表示サイズ絶対指定)
-				PelranixTools.PelranixPostMessage(WM_PELRANIX_MAIN_SIZE_CHANGE_ABS, new IntPtr(pointer), IntPtr.Zero);
+				PelranixTools.PelranixPostMessage(WM_PELRANIX_MAIN_SIZE_CHANGE_ABS, new IntPtr(Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer)))), IntPtr.Zero);
 				break;
 			case WM_PELRANIX_MAIN_MACRO_SIZE_UP:		//# macro(キーボード表示サイズ拡大)
 				PelranixTools.PelranixPostMessage(WM_PELRANIX_MAIN_SIZE_UP, IntPtr.Zero, IntPtr.Zero);

@@ -111,7 +111,7 @@ namespace Pelranix.CapsuleDll.Lowlevel
         [DllImport("PelranixTools.dll")]
         public static extern byte MouseStringToVk(string str);
         [DllImport("PelranixTools.dll")]
-        public static extern byte MouseStringToMovePos(string str, IntPtr x, IntPtr y);
+        public static extern byte MouseStringToMovePos(string str, out IntPtr x, out IntPtr y);
         [DllImport("PelranixTools.dll")]
         public static extern byte MouseStringToMoveStep(string psTag);
         
