@@ -19,7 +19,7 @@ native:
 	$(MAKE) -C native OUT=$(CURDIR)/$(BIN)
 
 test: all
-	MONO_IOMAP=all timeout 900 xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.exe -noshadow
+	MONO_IOMAP=all timeout 900 xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.exe -noshadow -appdomains denied
 
 clean:
 	rm -rf $(BIN) */obj tests/obj
