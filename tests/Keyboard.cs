@@ -102,15 +102,19 @@ namespace Pelranix.Tests
 	}
 
 	/// <summary>
-	/// Shared by every test class: the keyboard is closed after the last test, and the output the
-	/// program's finalizers write goes to the process's own output.
+	/// Shared by every test class: the keyboard is closed after the last test.
 	/// </summary>
 	public sealed class KeyboardFixture : IDisposable
 	{
 		public void Dispose()
 		{
 			Keyboard.Stop();
-			Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+			// The shared-memory readers and writers say goodbye on the console when finalized;
+			// that happens now, not after the runner has closed its output.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.SuppressFinalize(typeof(CapsuleDll.Predication.PelranixOprtPred)
+				.GetField("memTrayRead", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
 		}
 	}
 
