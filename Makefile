@@ -17,6 +17,7 @@ native:
 	mkdir -p $(BIN)
 	$(MAKE) -C stubs/win32 OUT=$(CURDIR)/$(BIN)
 	$(MAKE) -C native OUT=$(CURDIR)/$(BIN)
+	$(MAKE) -C stubs/PelranixBrowser OUT=$(CURDIR)/$(BIN)
 
 test: all
 	MONO_IOMAP=all timeout 900 xvfb-run -a -s "-screen 0 1280x800x24" mono $(XUNIT) $(BIN)/Pelranix.Tests.exe -noshadow -appdomains denied

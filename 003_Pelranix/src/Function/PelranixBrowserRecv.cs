@@ -92,9 +92,9 @@ namespace Pelranix.Function
         private void BrowserCommandExecute(String cmd)
         {
             int result;
-            // Tabs and newlines become spaces so the macro parser receives a single line.
-            string repcmd = cmd.Replace('\t', ' ');
-            repcmd = repcmd.Replace("\n", " ");
+            // Newlines become spaces so the macro parser receives a single line; tabs stay, as
+            // they part the title from the URL of a URL to study.
+            string repcmd = cmd.Replace("\n", " ");
             if (petemacro.Initialize(repcmd))
             {
                 result = BrowserExecMacro();
