@@ -13,7 +13,7 @@ namespace Pelranix.Tests
 {
 	/// <summary>
 	/// The keyboard, started once for the tests as Program.Main starts it, in a folder holding a
-	/// copy of the shipped settings, layout and dictionaries.
+	/// copy of the settings, layout and dictionaries that ship with it.
 	/// </summary>
 	public static class Keyboard
 	{
@@ -24,8 +24,9 @@ namespace Pelranix.Tests
 			if (started != null)
 				return;
 			string dir = Path.Combine(Path.GetTempPath(), "pelranix-test-" + Process.GetCurrentProcess().Id);
-			foreach (string file in Directory.GetFiles(CoreTests.Bin, "*.txt", SearchOption.AllDirectories)) {
-				string to = Path.Combine(dir, file.Substring(CoreTests.Bin.Length + 1));
+			string shipped = Path.GetFullPath(Path.Combine(CoreTests.Bin, "..", "003_Pelranix"));
+			foreach (string file in Directory.GetFiles(shipped, "*.txt", SearchOption.AllDirectories)) {
+				string to = Path.Combine(dir, file.Substring(shipped.Length + 1));
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(file, to, true);
 			}
