@@ -47,7 +47,7 @@ namespace Pelranix.Tests
 		public void SettingsReadBaseOverMasterAndFailOnMissingFile()
 		{
 			SettingFileNames names = SettingFileNames.GetInstance();
-			string base0 = names.BaseSettingFile, master0 = names.MasterSettingFile;
+			string base0 = names.BaseSettingFile, master0 = names.MasterSettingFile, dir0 = Directory.GetCurrentDirectory();
 			string file = Path.GetTempFileName();
 			try {
 				File.WriteAllText(file, "# test\nTimerInterval = \"3\"\nKillOnQuit=\"xterm\"\n");
@@ -65,7 +65,7 @@ namespace Pelranix.Tests
 			} finally {
 				names.BaseSettingFile = base0;
 				names.MasterSettingFile = master0;
-				Directory.SetCurrentDirectory(Bin);
+				Directory.SetCurrentDirectory(dir0);
 				PelranixReadSetting.ReGetInstance();
 				File.Delete(file);
 			}

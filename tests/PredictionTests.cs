@@ -73,7 +73,9 @@ namespace Pelranix.Tests
 			SetReading("ち");
 			Assert.Equal(new[] { "地図" }, url.Convert().Select(c => c.title).ToArray());
 
-			PelranixUrlPred.UrlPredStudy("http://localhost/example", "例のページ");
+			for (int i = 0; i < 3; i++) {
+				PelranixUrlPred.UrlPredStudy("http://localhost/example", "例のページ");
+			}
 			SetReading("");
 			UrlCandidate first = url.Convert()[0];
 			Assert.Equal("例のページ", first.title);
