@@ -1,7 +1,7 @@
 /*
  * PelranixComnMem.c -- PelranixComnMem.dll: named shared memory between two processes.
  *
- * One POSIX shared-memory block per id, with a buffer each way. The first process to create
+ * One POSIX shared-memory block per id and X display (the session), with a buffer each way. The first process to create
  * the id is side 0 (it writes buffer 0 and reads buffer 1, sized as it asks, 10 KB for a size
  * of 0); the second is side 1 and uses them the other way round. A written text stays until the other side reads
  * it; a process-shared mutex guards the block.
@@ -12,6 +12,7 @@
 #include <fcntl.h>
 #include <pthread.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include <time.h>
 #include <unistd.h>
@@ -124,7 +125,11 @@ EXPORT int WINAPI PelranixMemCreateEx(LPCSTR id, int memSize1, int memSize2)
         return -1;
     }
     m = &g_Mem[handler];
-    snprintf(m->name, sizeof(m->name), "/PelranixComnMem_%s", id);
+    /* named objects belong to a session, as on Windows: here the X display */
+    snprintf(m->name, sizeof(m->name), "/PelranixComnMem_%s_%s", getenv("DISPLAY") ? getenv("DISPLAY") : "", id);
+    for (i = 1; m->name[i]; i++) {
+        if (m->name[i] == '/') m->name[i] = '_';
+    }
     mapSize = sizeof(COMNMEM_HEADER) + memSize1 + memSize2;
     fd = shm_open(m->name, O_RDWR | O_CREAT | O_EXCL, 0600);
     if (fd >= 0) {
