@@ -77,6 +77,9 @@ namespace Pelranix.Main
 			}
 
 			pelranix.Finalize();
+			// The shared-memory objects say goodbye on the console when finalized at the very end,
+			// after the runtime has closed its output.
+			Console.SetOut(System.IO.TextWriter.Null);
 			return exitCode;
 		}
 	}
