@@ -1487,7 +1487,7 @@ static void *KeyboardHookThread(void *arg)
                 last[vk] = down[vk];
             }
         }
-        usleep(20000);
+        usleep(5000);    /* a key tapped by a program stays down for a few ms only */
     }
     return NULL;
 }
