@@ -19,7 +19,6 @@
 
 #define APPLIST_FILE "AppList.txt"
 #define DEFAULT_DIC  "Default.txt"
-#define LINE_MAX_LEN 4096
 
 /* fields */
 #define F_CODE  0
@@ -47,41 +46,12 @@ EXPORT UINT WINAPI GetWordPredOsType(void) { return g_nOsType; }
 
 static BOOL LoadFile(const char *name, CANDSET *set)
 {
-    char path[MAX_PATH * 2], line[LINE_MAX_LEN], *f[4];
-    FILE *fp;
-    int n;
-
-    CandClear(set);
-    snprintf(path, sizeof(path), "%s/%s", g_szDicDir, name);
-    if ((fp = fopen(path, "r")) == NULL) {
-        return FALSE;
-    }
-    while (fgets(line, sizeof(line), fp) != NULL) {
-        if (line[0] == '#') continue;
-        if ((n = CandSplit(line, f, 4)) >= 3 && f[0][0]) {
-            CandAdd(set, PELRANIX_CANDIDATE_TYPE_PREDEFINED, f[0], f[1], f[2], n > 3 ? f[3] : "0");
-        }
-    }
-    fclose(fp);
-    return TRUE;
+    return CandLoad(g_szDicDir, name, set, 3, PELRANIX_CANDIDATE_TYPE_PREDEFINED);
 }
 
 static void SaveDic(void)
 {
-    char path[MAX_PATH * 2];
-    FILE *fp;
-    UINT i;
-
-    snprintf(path, sizeof(path), "%s/%s", g_szDicDir, g_szDic);
-    if ((fp = fopen(path, "w")) == NULL) {
-        return;
-    }
-    fprintf(fp, "# 操作辞書: コード<TAB>名前<TAB>マクロ<TAB>選んだ回数\n");
-    for (i = 0; i < g_Dic.count; i++) {
-        CAND *c = &g_Dic.item[i];
-        fprintf(fp, "%s\t%s\t%s\t%s\n", c->field[F_CODE], c->field[F_NAME], c->field[F_MACRO], c->field[F_COUNT]);
-    }
-    fclose(fp);
+    CandSave(g_szDicDir, g_szDic, &g_Dic, "# 操作辞書: コード<TAB>名前<TAB>マクロ<TAB>選んだ回数");
 }
 
 static CAND *FindOprt(int field, LPCSTR value)

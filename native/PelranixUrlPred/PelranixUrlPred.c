@@ -46,25 +46,8 @@ static int Count(const CAND *c) { const char *t = strchr(c->field[F_MORE], '\t')
 
 EXPORT BOOL WINAPI UrlPredInit(void)
 {
-    char path[MAX_PATH * 2], line[LINE_MAX_LEN], *f[5], more[LINE_MAX_LEN];
-    FILE *fp;
-    int n;
-
-    CandClear(&g_Dic);
     CandClear(&g_Cand);
-    snprintf(path, sizeof(path), "%s/%s", g_szDicDir, URL_FILE);
-    if ((fp = fopen(path, "r")) == NULL) {
-        return g_bInit = FALSE;
-    }
-    while (fgets(line, sizeof(line), fp) != NULL) {
-        if (line[0] == '#') continue;
-        if ((n = CandSplit(line, f, 5)) >= 3 && f[0][0]) {
-            snprintf(more, sizeof(more), "%s\t%s", n > 3 ? f[3] : "", n > 4 ? f[4] : "0");
-            CandAdd(&g_Dic, PELRANIX_CANDIDATE_TYPE_PREDEFINED, f[0], f[1], f[2], more);
-        }
-    }
-    fclose(fp);
-    return g_bInit = TRUE;
+    return g_bInit = CandLoad(g_szDicDir, URL_FILE, &g_Dic, 3, PELRANIX_CANDIDATE_TYPE_PREDEFINED);
 }
 
 EXPORT BOOL WINAPI UrlPredFinish(void)
@@ -77,20 +60,7 @@ EXPORT BOOL WINAPI UrlPredFinish(void)
 
 static void SaveDic(void)
 {
-    char path[MAX_PATH * 2];
-    FILE *fp;
-    UINT i;
-
-    snprintf(path, sizeof(path), "%s/%s", g_szDicDir, URL_FILE);
-    if ((fp = fopen(path, "w")) == NULL) {
-        return;
-    }
-    fprintf(fp, "# URL 辞書: コード<TAB>タイトル<TAB>URL<TAB>読み<TAB>選んだ回数\n");
-    for (i = 0; i < g_Dic.count; i++) {
-        CAND *c = &g_Dic.item[i];
-        fprintf(fp, "%s\t%s\t%s\t%s\n", c->field[F_CODE], c->field[F_TITLE], c->field[F_URL], c->field[F_MORE]);
-    }
-    fclose(fp);
+    CandSave(g_szDicDir, URL_FILE, &g_Dic, "# URL 辞書: コード<TAB>タイトル<TAB>URL<TAB>読み<TAB>選んだ回数");
 }
 
 static CAND *FindUrl(int field, LPCSTR value)

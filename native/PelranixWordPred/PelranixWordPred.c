@@ -21,9 +21,10 @@
 #define USER_FILE  "TransUser.txt"
 #define STUDY_FILE "TransStudy.txt"
 
-/* candidate fields */
-#define F_WORD 0
-#define F_READ 1
+/* candidate fields, as in the dictionary files */
+#define F_READ  0
+#define F_WORD  1
+#define F_COUNT 2
 
 static BOOL g_bInit = FALSE;
 static BOOL g_bTrialLock = FALSE;
@@ -55,60 +56,16 @@ EXPORT void WINAPI SetTransDicDirectory(LPCSTR dir) { snprintf(g_szDicDir, MAX_P
 /*----------------------------------------------------------------------------
  * dictionaries
  *--------------------------------------------------------------------------*/
-static void DicPath(const char *name, char *path)
-{
-    snprintf(path, MAX_PATH * 2, "%s/%s", g_szDicDir, name);
-}
-
-static BOOL LoadDic(const char *name, CANDSET *set)
-{
-    char path[MAX_PATH * 2], line[READ_MAX * 2], *f[3];
-    FILE *fp;
-    int n;
-
-    CandClear(set);
-    DicPath(name, path);
-    if ((fp = fopen(path, "r")) == NULL) {
-        return FALSE;
-    }
-    while (fgets(line, sizeof(line), fp) != NULL) {
-        if (line[0] == '#') continue;
-        if ((n = CandSplit(line, f, 3)) >= 2 && f[0][0] && f[1][0]) {
-            CandAdd(set, 0, f[1], f[0], n > 2 ? f[2] : "0", NULL);
-        }
-    }
-    fclose(fp);
-    return TRUE;
-}
-
-static void SaveDic(const char *name, CANDSET *set, BOOL count, const char *comment)
-{
-    char path[MAX_PATH * 2];
-    FILE *fp;
-    UINT i;
-
-    DicPath(name, path);
-    if ((fp = fopen(path, "w")) == NULL) {
-        return;
-    }
-    fprintf(fp, "%s", comment);
-    for (i = 0; i < set->count; i++) {
-        if (count) fprintf(fp, "%s\t%s\t%s\n", set->item[i].field[F_READ], set->item[i].field[F_WORD], set->item[i].field[2]);
-        else fprintf(fp, "%s\t%s\n", set->item[i].field[F_READ], set->item[i].field[F_WORD]);
-    }
-    fclose(fp);
-}
-
-static const char *USER_COMMENT = "# 登録単語: 読み<TAB>単語\n";
-static const char *STUDY_COMMENT = "# 学習した単語: 読み<TAB>単語<TAB>選んだ回数\n";
+static const char *USER_COMMENT = "# 登録単語: 読み<TAB>単語";
+static const char *STUDY_COMMENT = "# 学習した単語: 読み<TAB>単語<TAB>選んだ回数";
 
 EXPORT BOOL WINAPI TransInit(void)
 {
     g_szRead[0] = g_szPre[0] = 0;
     CandClear(&g_Cand);
     /* the folder must hold the registered words; the studied words start empty */
-    g_bInit = LoadDic(USER_FILE, &g_User);
-    LoadDic(STUDY_FILE, &g_Study);
+    g_bInit = CandLoad(g_szDicDir, USER_FILE, &g_User, 2, 0);
+    CandLoad(g_szDicDir, STUDY_FILE, &g_Study, 2, 0);
     return g_bInit;
 }
 
@@ -131,16 +88,16 @@ EXPORT void WINAPI TransStudy(LPCSTR result, LPCSTR read)
     for (i = 0; i < g_Study.count; i++) {
         CAND *c = &g_Study.item[i];
         if (strcmp(c->field[F_WORD], result) == 0 && strcmp(c->field[F_READ], read) == 0) {
-            snprintf(num, sizeof(num), "%d", atoi(c->field[2]) + 1);
-            free(c->field[2]);
-            c->field[2] = strdup(num);
+            snprintf(num, sizeof(num), "%d", atoi(c->field[F_COUNT]) + 1);
+            free(c->field[F_COUNT]);
+            c->field[F_COUNT] = strdup(num);
             break;
         }
     }
     if (i == g_Study.count) {
-        CandAdd(&g_Study, 0, result, read, "1", NULL);
+        CandAdd(&g_Study, 0, read, result, "1", NULL);
     }
-    SaveDic(STUDY_FILE, &g_Study, TRUE, STUDY_COMMENT);
+    CandSave(g_szDicDir, STUDY_FILE, &g_Study, STUDY_COMMENT);
     snprintf(g_szPre, sizeof(g_szPre), "%s", g_szRead);
     g_szRead[0] = 0;
 }
@@ -148,8 +105,8 @@ EXPORT void WINAPI TransStudy(LPCSTR result, LPCSTR read)
 EXPORT void WINAPI TransRegisterWord(LPCSTR result, LPCSTR read)
 {
     if (!g_bInit || result == NULL || read == NULL || !result[0] || !read[0]) return;
-    CandAdd(&g_User, 0, result, read, NULL, NULL);
-    SaveDic(USER_FILE, &g_User, FALSE, USER_COMMENT);
+    CandAdd(&g_User, 0, read, result, NULL, NULL);
+    CandSave(g_szDicDir, USER_FILE, &g_User, USER_COMMENT);
 }
 
 /*----------------------------------------------------------------------------
@@ -192,13 +149,13 @@ EXPORT LPCSTR WINAPI TransClearRead(void)
  *--------------------------------------------------------------------------*/
 static int CompareCount(const void *a, const void *b)
 {
-    return atoi(((const CAND *)b)->field[2]) - atoi(((const CAND *)a)->field[2]);
+    return atoi(((const CAND *)b)->field[F_COUNT]) - atoi(((const CAND *)a)->field[F_COUNT]);
 }
 
 static void AddWord(LPCSTR word, LPCSTR read, UINT type)
 {
     if (!CandHas(&g_Cand, F_WORD, word)) {
-        CandAdd(&g_Cand, type, word, read, NULL, NULL);
+        CandAdd(&g_Cand, type, read, word, NULL, NULL);
     }
 }
 
@@ -227,7 +184,7 @@ EXPORT UINT WINAPI Trans(LPCSTR Yomi)
     if (!g_bImeOnly) {
         for (i = 0; i < g_Study.count; i++) {
             if (strcmp(g_Study.item[i].field[F_READ], Yomi) == 0) {
-                CandAdd(&studied, 0, g_Study.item[i].field[F_WORD], Yomi, g_Study.item[i].field[2], NULL);
+                CandAdd(&studied, 0, Yomi, g_Study.item[i].field[F_WORD], g_Study.item[i].field[F_COUNT], NULL);
             }
         }
         qsort(studied.item, studied.count, sizeof(CAND), CompareCount);

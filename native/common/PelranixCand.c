@@ -126,10 +126,54 @@ int CandSplit(LPSTR line, LPSTR *field, int max)
     line[strcspn(line, "\r\n")] = 0;
     while (n < max) {
         field[n++] = p;
-        if ((p = strchr(p, '\t')) == NULL) break;
+        if (n == max || (p = strchr(p, '\t')) == NULL) break;
         *p++ = 0;
     }
     return n;
+}
+
+BOOL CandLoad(LPCSTR dir, LPCSTR name, CANDSET *set, int minFields, UINT type)
+{
+    char path[MAX_PATH * 2], line[4096];
+    LPSTR f[CAND_FIELDS];
+    FILE *fp;
+    int n;
+
+    CandClear(set);
+    snprintf(path, sizeof(path), "%s/%s", dir, name);
+    if ((fp = fopen(path, "r")) == NULL) {
+        return FALSE;
+    }
+    while (fgets(line, sizeof(line), fp) != NULL) {
+        if (line[0] == '#') continue;
+        if ((n = CandSplit(line, f, CAND_FIELDS)) >= minFields && f[0][0]) {
+            CandAdd(set, type, f[0], f[1], n > 2 ? f[2] : NULL, n > 3 ? f[3] : NULL);
+        }
+    }
+    fclose(fp);
+    return TRUE;
+}
+
+void CandSave(LPCSTR dir, LPCSTR name, const CANDSET *set, LPCSTR comment)
+{
+    char path[MAX_PATH * 2];
+    FILE *fp;
+    UINT i;
+    int f, last;
+
+    snprintf(path, sizeof(path), "%s/%s", dir, name);
+    if ((fp = fopen(path, "w")) == NULL) {
+        return;
+    }
+    fprintf(fp, "%s\n", comment);
+    for (i = 0; i < set->count; i++) {
+        for (last = CAND_FIELDS - 1; last > 0 && set->item[i].field[last][0] == 0; last--) ;
+        for (f = 0; f <= last; f++) {
+            fprintf(fp, f ? "\t%s" : "%s", set->item[i].field[f]);
+        }
+        fprintf(fp, "\n");
+    }
+    fclose(fp);
 }
 
 LPSTR CandDup(LPCSTR s)

@@ -33,8 +33,14 @@ int CandField(const CANDSET *set, UINT n, int field, LPSTR buf);
  * field `text` and run with the macro that `macro` writes; the position ends on the last. */
 PELRANIX_CANDIDATES *CandExtract(CANDSET *set, UINT start, UINT max, LPCSTR yomi, int text,
                                  void (*macro)(const CAND *c, LPSTR buf, size_t size));
-/* A tab-separated line into at most max fields (the line is cut up in place). */
+/* A tab-separated line into at most max fields, the last one taking the rest of the line (the
+ * line is cut up in place). */
 int CandSplit(LPSTR line, LPSTR *field, int max);
+/* A dictionary file dir/name of tab-separated lines ('#' starts a comment line): each line of
+ * at least minFields fields is a candidate of the type given. FALSE when there is no file. */
+BOOL CandLoad(LPCSTR dir, LPCSTR name, CANDSET *set, int minFields, UINT type);
+/* Writes the candidates back, the comment line first, empty fields at the end left out. */
+void CandSave(LPCSTR dir, LPCSTR name, const CANDSET *set, LPCSTR comment);
 /* A string from PelranixAlloc, for the caller to PelranixFree. */
 LPSTR CandDup(LPCSTR s);
 

@@ -883,58 +883,30 @@ EXPORT LONG WINAPI GetWindowLong(HWND hwnd, int index)
     return style;
 }
 
+/* A window's title or class name, as UTF-8 (the A calls) or UTF-16 (the W calls). */
+#define WINDOW_TEXT(name, type, copy, text) \
+    EXPORT int WINAPI name(HWND hwnd, type buf, int n) \
+    { \
+        int r; \
+        pthread_mutex_lock(&g_lock); \
+        r = copy(text(hwnd), buf, n); \
+        pthread_mutex_unlock(&g_lock); \
+        return r; \
+    }
+
+WINDOW_TEXT(GetWindowTextA, LPSTR, CopyUtf8, WindowTitle)
+WINDOW_TEXT(GetWindowTextW, LPWSTR, CopyWide, WindowTitle)
+WINDOW_TEXT(GetClassNameA, LPSTR, CopyUtf8, WindowClass)
+WINDOW_TEXT(GetClassNameW, LPWSTR, CopyWide, WindowClass)
+
 EXPORT int WINAPI GetWindowTextLength(HWND hwnd)
 {
-    int n;
-    pthread_mutex_lock(&g_lock);
-    n = CopyUtf8(WindowTitle(hwnd), NULL, 0);
-    pthread_mutex_unlock(&g_lock);
-    return n;
+    return GetWindowTextA(hwnd, NULL, 0);
 }
 
 EXPORT int WINAPI GetWindowTextLengthW(HWND hwnd)
 {
-    int n;
-    pthread_mutex_lock(&g_lock);
-    n = CopyWide(WindowTitle(hwnd), NULL, 0);
-    pthread_mutex_unlock(&g_lock);
-    return n;
-}
-
-EXPORT int WINAPI GetWindowTextA(HWND hwnd, LPSTR buf, int n)
-{
-    int r;
-    pthread_mutex_lock(&g_lock);
-    r = CopyUtf8(WindowTitle(hwnd), buf, n);
-    pthread_mutex_unlock(&g_lock);
-    return r;
-}
-
-EXPORT int WINAPI GetWindowTextW(HWND hwnd, LPWSTR buf, int n)
-{
-    int r;
-    pthread_mutex_lock(&g_lock);
-    r = CopyWide(WindowTitle(hwnd), buf, n);
-    pthread_mutex_unlock(&g_lock);
-    return r;
-}
-
-EXPORT int WINAPI GetClassNameA(HWND hwnd, LPSTR buf, int n)
-{
-    int r;
-    pthread_mutex_lock(&g_lock);
-    r = CopyUtf8(WindowClass(hwnd), buf, n);
-    pthread_mutex_unlock(&g_lock);
-    return r;
-}
-
-EXPORT int WINAPI GetClassNameW(HWND hwnd, LPWSTR buf, int n)
-{
-    int r;
-    pthread_mutex_lock(&g_lock);
-    r = CopyWide(WindowClass(hwnd), buf, n);
-    pthread_mutex_unlock(&g_lock);
-    return r;
+    return GetWindowTextW(hwnd, NULL, 0);
 }
 
 static BOOL TextIs(char *s, const char *want)
