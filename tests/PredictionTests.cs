@@ -51,7 +51,7 @@ namespace Pelranix.Tests
 		public void ApplicationListChoosesKeyboardAndDictionaryByClass()
 		{
 			PelranixOprtPred oprt = PelranixOprtPred.GetInstance();
-			Assert.Equal("", oprt.AppListSearch("XTerm", 1));
+			Assert.Equal("PelranixKeyboardXTerm.txt", oprt.AppListSearch("XTerm", 1));
 			Assert.Equal("XTerm.txt", oprt.AppListSearch("XTerm", 2));
 			Assert.Null(oprt.AppListSearch("NoSuchClass", 1));
 

@@ -56,7 +56,7 @@ static LPSTR KeyString(const char *s)
 }
 
 /*----------------------------------------------------------------------------
- * the tree
+ * the tree: a key handle held from before a layout was loaded again is no key
  *--------------------------------------------------------------------------*/
 static PETEKEY *WalkNext(PETEKEY *k)
 {
@@ -98,22 +98,22 @@ static PETECOLOR *ColorFromID(UINT ID)
 /* A key can take the focus: shown, and not a static label. */
 EXPORT BOOL WINAPI IsActivePetekey(PETEKEY *hkey)
 {
-    return hkey != NULL && hkey->visible && hkey->type != PELRANIX_STATIC;
+    return IsPetekey(hkey) && hkey->visible && hkey->type != PELRANIX_STATIC;
 }
 
 EXPORT BOOL WINAPI IsTabKey(PETEKEY *hkey)
 {
-    return hkey != NULL && hkey->type == PELRANIX_TAB;
+    return IsPetekey(hkey) && hkey->type == PELRANIX_TAB;
 }
 
 EXPORT BOOL WINAPI IsKeyVisible(PETEKEY *hkey)
 {
-    return hkey != NULL && hkey->visible;
+    return IsPetekey(hkey) && hkey->visible;
 }
 
 EXPORT PETEKEY *WINAPI GetParentKey(PETEKEY *hkey)
 {
-    return hkey ? hkey->parent : NULL;
+    return IsPetekey(hkey) ? hkey->parent : NULL;
 }
 
 static PETEKEY *FirstSibling(PETEKEY *hkey)
@@ -123,7 +123,7 @@ static PETEKEY *FirstSibling(PETEKEY *hkey)
 
 EXPORT PETEKEY *WINAPI GetNextKey(PETEKEY *hkey, BOOL cycle)
 {
-    if (hkey == NULL) return NULL;
+    if (!IsPetekey(hkey)) return NULL;
     if (hkey->next) return hkey->next;
     return (cycle && FirstSibling(hkey) != hkey) ? FirstSibling(hkey) : NULL;
 }
@@ -131,7 +131,7 @@ EXPORT PETEKEY *WINAPI GetNextKey(PETEKEY *hkey, BOOL cycle)
 EXPORT PETEKEY *WINAPI GetPrevKey(PETEKEY *hkey, BOOL cycle)
 {
     PETEKEY *k;
-    if (hkey == NULL) return NULL;
+    if (!IsPetekey(hkey)) return NULL;
     if (hkey->prev) return hkey->prev;
     if (!cycle) return NULL;
     for (k = hkey; k->next != NULL; k = k->next) ;
@@ -160,7 +160,7 @@ EXPORT PETEKEY *WINAPI GetPrevActiveKey(PETEKEY *hkey, BOOL cycle)
 EXPORT PETEKEY *WINAPI GetNextVisibleKey(PETEKEY *hkey)
 {
     PETEKEY *k;
-    for (k = hkey ? hkey->next : NULL; k != NULL; k = k->next) {
+    for (k = IsPetekey(hkey) ? hkey->next : NULL; k != NULL; k = k->next) {
         if (k->visible) return k;
     }
     return NULL;
@@ -169,7 +169,7 @@ EXPORT PETEKEY *WINAPI GetNextVisibleKey(PETEKEY *hkey)
 /* The first (first visible) key of a group. */
 EXPORT PETEKEY *WINAPI GetTopKey(PETEKEY *hkey)
 {
-    return hkey ? hkey->child : g_pFirstKey;
+    return hkey == NULL ? g_pFirstKey : IsPetekey(hkey) ? hkey->child : NULL;
 }
 
 EXPORT PETEKEY *WINAPI GetTopVisibleKey(PETEKEY *hkey)
@@ -478,6 +478,7 @@ EXPORT BOOL WINAPI KeybdWriteLog(LPCSTR type, LPCSTR msg, PETEKEY *hkey)
 {
     char text[1024];
 
-    snprintf(text, sizeof(text), "%s [%u %s]", msg ? msg : "", hkey ? hkey->ID : 0, (hkey && hkey->name) ? hkey->name : "");
+    if (!IsPetekey(hkey)) hkey = NULL;
+    snprintf(text, sizeof(text), "%s [%u %s]", msg ? msg : "", hkey ? hkey->ID : 0, hkey ? hkey->name : "");
     return WriteLog(type, text);
 }
