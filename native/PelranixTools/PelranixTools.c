@@ -314,12 +314,13 @@ EXPORT UINT WINAPI PelranixVerify(void)
     }
     ToolsPath(TRIAL_FILE, path, sizeof(path));
     if ((fp = fopen(path, "r")) != NULL) {
-        if (fscanf(fp, "%lld", &first) != 1) {
-            first = 0;
+        /* a trial file that does not hold a start time has no trial left */
+        if (fscanf(fp, "%lld", &first) != 1 || first <= 0) {
+            fclose(fp);
+            return VERIFY_OVER;
         }
         fclose(fp);
-    }
-    if (first <= 0) {
+    } else {
         first = now;
         if ((fp = fopen(path, "w")) != NULL) {
             fprintf(fp, "%lld\n", first);

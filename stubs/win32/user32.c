@@ -350,7 +350,7 @@ static void QueuePost(QUEUE *q, HWND hwnd, UINT msg, WPARAM wParam, LPARAM lPara
  * ---------------------------------------------------------------------------------------- */
 typedef struct CLASS { char name[64]; WNDPROC proc; struct CLASS *next; } CLASS;
 typedef struct WND {
-    HWND hwnd; WNDPROC proc; QUEUE *queue; LONG style; BOOL invalid; int width, height;
+    HWND hwnd; HWND parent; WNDPROC proc; QUEUE *queue; LONG style; BOOL invalid, gone; int width, height;
     struct WND *next;
 } WND;
 
@@ -449,6 +449,7 @@ EXPORT HWND WINAPI CreateWindowExA(DWORD exStyle, LPCSTR className, LPCSTR title
     XSelectInput(XDpy(), xw, ExposureMask | ButtonPressMask | ButtonReleaseMask | PointerMotionMask | StructureNotifyMask);
     w = calloc(1, sizeof(WND));
     w->hwnd = (HWND)xw;
+    w->parent = parent;
     w->proc = c->proc;
     w->queue = q;
     w->style = (LONG)style;
@@ -482,8 +483,14 @@ EXPORT BOOL WINAPI DestroyWindow(HWND hwnd)
     }
     CallProc(proc, hwnd, WM_DESTROY, 0, 0);
     pthread_mutex_lock(&g_lock);
+    /* the window and every window inside it */
+    for (w = g_wnds; w != NULL; w = w->next) {
+        WND *up;
+        for (up = w; up != NULL && up->hwnd != hwnd; up = FindWnd(up->parent)) ;
+        w->gone = up != NULL;
+    }
     for (pw = &g_wnds; *pw != NULL; ) {
-        if ((*pw)->hwnd == hwnd || XParent((Window)(*pw)->hwnd) == (Window)hwnd) {
+        if ((*pw)->gone) {
             w = *pw;
             *pw = w->next;
             free(w);
