@@ -102,9 +102,9 @@ EXPORT BOOL WINAPI PredFinish(void)
     return TRUE;
 }
 
-static int CompareCount(const void *a, const void *b)
+static int Count(const CAND *c)
 {
-    return atoi(((const CAND *)b)->field[F_COUNT]) - atoi(((const CAND *)a)->field[F_COUNT]);
+    return atoi(c->field[F_COUNT]);
 }
 
 /* The operations of the current dictionary, the most chosen first. */
@@ -118,16 +118,7 @@ EXPORT UINT WINAPI Pred(void)
         CAND *c = &g_Dic.item[i];
         CandAdd(&g_Cand, c->type, c->field[F_CODE], c->field[F_NAME], c->field[F_MACRO], c->field[F_COUNT]);
     }
-    /* insertion order stays among equal counts */
-    for (i = 1; i < g_Cand.count; i++) {
-        CAND c = g_Cand.item[i];
-        UINT j = i;
-        while (j > 0 && CompareCount(&g_Cand.item[j - 1], &c) > 0) {
-            g_Cand.item[j] = g_Cand.item[j - 1];
-            j--;
-        }
-        g_Cand.item[j] = c;
-    }
+    CandSortByCount(&g_Cand, Count);
     return g_Cand.count;
 }
 
@@ -141,13 +132,10 @@ EXPORT UINT WINAPI PelranixOprtTrans(UINT max)
 EXPORT void WINAPI PredStudy(LPCSTR code, LPCSTR name)
 {
     CAND *c = FindOprt(F_CODE, code);
-    char num[16];
 
     (void)name;
     if (c == NULL) return;
-    snprintf(num, sizeof(num), "%d", atoi(c->field[F_COUNT]) + 1);
-    free(c->field[F_COUNT]);
-    c->field[F_COUNT] = strdup(num);
+    CandCountUp(c, F_COUNT);
     SaveDic();
 }
 

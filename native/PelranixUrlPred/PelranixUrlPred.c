@@ -76,7 +76,7 @@ static CAND *FindUrl(int field, LPCSTR value)
 EXPORT UINT WINAPI UrlPred(void)
 {
     LPCSTR yomi = TransGetRead();
-    UINT i, j;
+    UINT i;
 
     CandClear(&g_Cand);
     if (!g_bInit || g_bTrialLock) return 0;
@@ -86,13 +86,7 @@ EXPORT UINT WINAPI UrlPred(void)
             CandAdd(&g_Cand, c->type, c->field[F_CODE], c->field[F_TITLE], c->field[F_URL], c->field[F_MORE]);
         }
     }
-    for (i = 1; i < g_Cand.count; i++) {
-        CAND c = g_Cand.item[i];
-        for (j = i; j > 0 && Count(&g_Cand.item[j - 1]) < Count(&c); j--) {
-            g_Cand.item[j] = g_Cand.item[j - 1];
-        }
-        g_Cand.item[j] = c;
-    }
+    CandSortByCount(&g_Cand, Count);
     return g_Cand.count;
 }
 

@@ -82,15 +82,12 @@ EXPORT BOOL WINAPI TransFinish(void)
 EXPORT void WINAPI TransStudy(LPCSTR result, LPCSTR read)
 {
     UINT i;
-    char num[16];
 
     if (!g_bInit || result == NULL || read == NULL || !result[0] || !read[0]) return;
     for (i = 0; i < g_Study.count; i++) {
         CAND *c = &g_Study.item[i];
         if (strcmp(c->field[F_WORD], result) == 0 && strcmp(c->field[F_READ], read) == 0) {
-            snprintf(num, sizeof(num), "%d", atoi(c->field[F_COUNT]) + 1);
-            free(c->field[F_COUNT]);
-            c->field[F_COUNT] = strdup(num);
+            CandCountUp(c, F_COUNT);
             break;
         }
     }
@@ -147,9 +144,9 @@ EXPORT LPCSTR WINAPI TransClearRead(void)
 /*----------------------------------------------------------------------------
  * conversion
  *--------------------------------------------------------------------------*/
-static int CompareCount(const void *a, const void *b)
+static int Count(const CAND *c)
 {
-    return atoi(((const CAND *)b)->field[F_COUNT]) - atoi(((const CAND *)a)->field[F_COUNT]);
+    return atoi(c->field[F_COUNT]);
 }
 
 static void AddWord(LPCSTR word, LPCSTR read, UINT type)
@@ -187,7 +184,7 @@ EXPORT UINT WINAPI Trans(LPCSTR Yomi)
                 CandAdd(&studied, 0, Yomi, g_Study.item[i].field[F_WORD], g_Study.item[i].field[F_COUNT], NULL);
             }
         }
-        qsort(studied.item, studied.count, sizeof(CAND), CompareCount);
+        CandSortByCount(&studied, Count);
         for (i = 0; i < studied.count; i++) {
             AddWord(studied.item[i].field[F_WORD], Yomi, PELRANIX_CANDIDATE_TYPE_PHRASE);
         }

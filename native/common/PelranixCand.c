@@ -118,6 +118,28 @@ PELRANIX_CANDIDATES *CandExtract(CANDSET *set, UINT start, UINT max, LPCSTR yomi
     return cd;
 }
 
+void CandSortByCount(CANDSET *set, int (*count)(const CAND *c))
+{
+    UINT i, j;
+
+    for (i = 1; i < set->count; i++) {
+        CAND c = set->item[i];
+        for (j = i; j > 0 && count(&set->item[j - 1]) < count(&c); j--) {
+            set->item[j] = set->item[j - 1];
+        }
+        set->item[j] = c;
+    }
+}
+
+void CandCountUp(CAND *c, int field)
+{
+    char num[16];
+
+    snprintf(num, sizeof(num), "%d", atoi(c->field[field]) + 1);
+    free(c->field[field]);
+    c->field[field] = strdup(num);
+}
+
 int CandSplit(LPSTR line, LPSTR *field, int max)
 {
     int n = 0;

@@ -33,6 +33,10 @@ int CandField(const CANDSET *set, UINT n, int field, LPSTR buf);
  * field `text` and run with the macro that `macro` writes; the position ends on the last. */
 PELRANIX_CANDIDATES *CandExtract(CANDSET *set, UINT start, UINT max, LPCSTR yomi, int text,
                                  void (*macro)(const CAND *c, LPSTR buf, size_t size));
+/* Puts the candidates in order of their count, the highest first; equal counts keep their order. */
+void CandSortByCount(CANDSET *set, int (*count)(const CAND *c));
+/* Adds one to the whole number a field holds. */
+void CandCountUp(CAND *c, int field);
 /* A tab-separated line into at most max fields, the last one taking the rest of the line (the
  * line is cut up in place). */
 int CandSplit(LPSTR line, LPSTR *field, int max);
