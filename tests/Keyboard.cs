@@ -52,25 +52,33 @@ namespace Pelranix.Tests
 
 
 
+		/// <summary>Runs the keyboard's message loop as Program.Main does, until WM_QUIT, done or ms.</summary>
+		public static void Run(Func<bool> done, int ms)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			using (System.Windows.Forms.Timer stop = new System.Windows.Forms.Timer()) {
+				stop.Interval = 20;
+				stop.Tick += delegate {
+					if (done() || watch.ElapsedMilliseconds >= ms) {
+						stop.Stop();
+						PelranixWinAPI.PostQuitMessage(0);
+					}
+				};
+				stop.Start();
+				Program.Run();
+			}
+		}
+
 		/// <summary>Runs the keyboard's message loop for a while.</summary>
 		public static void Pump(int ms)
 		{
-			Stopwatch watch = Stopwatch.StartNew();
-			int exitCode = 0;
-			bool idle;
-			do {
-				Program.DoEvents(out idle, ref exitCode);
-				System.Threading.Thread.Sleep(5);
-			} while (watch.ElapsedMilliseconds < ms);
+			Run(() => false, ms);
 		}
 
 		/// <summary>Runs the keyboard's message loop until done says so, for at most 10 s.</summary>
 		public static void PumpUntil(Func<bool> done)
 		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!done() && watch.ElapsedMilliseconds < 10000) {
-				Pump(20);
-			}
+			Run(done, 10000);
 		}
 
 		/// <summary>Runs a macro as a key's macro runs, through the main window.</summary>

@@ -1,11 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using Com.WinAPI;
 using Pelranix.CapsuleDll.Display;
 using Pelranix.CapsuleDll.Lowlevel;
 using Pelranix.CapsuleDll.Predication;
+using Pelranix.Data;
 using Pelranix.Function;
 using Xunit;
 
@@ -149,6 +152,67 @@ namespace Pelranix.Tests
 			Keyboard.Pump(300);
 			Assert.False(PelranixKeybConf.IsKeyVisible(conf.AuthorityKey));
 			Assert.Contains("漢字", word.Convert());
+		}
+
+		// Runs the keyboard's loop, calling open on each turn, until a quit posted once the scan has
+		// moved while a box with this title is open closes the box and ends the loop; false if the scan
+		// did not move or the quit did not end both.
+		private bool ScanGoesOnWhileABoxIsOpen(string title, Func<bool> open)
+		{
+			global.TimerInterval = 1;
+			IntPtr before = IntPtr.Zero;
+			bool moved = false;
+			Stopwatch watch = Stopwatch.StartNew();
+			using (Timer look = new Timer()) {
+				// runs in the box's own message loop
+				look.Interval = 20;
+				look.Tick += delegate {
+					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title);
+					if (box == null)
+						return;
+					if (before == IntPtr.Zero)
+						before = global.focus;
+					if (!moved && (moved = global.focus != before))
+						PelranixWinAPI.PostQuitMessage(0);		// as 終了 does
+					else if (watch.ElapsedMilliseconds > 5000)
+						box.Close();
+				};
+				look.Start();
+				Keyboard.Run(open, 10000);
+			}
+			return moved && watch.ElapsedMilliseconds < 5000 && !Application.OpenForms.Cast<Form>().Any(f => f.Text == title);
+		}
+
+		[Fact]
+		public void TheScanGoesOnWhileTheLicenceWindowsBoxIsOpen()
+		{
+			bool clicked = false;
+			Form licence = null;
+			Keyboard.Macro("RegisterKey()");
+			Assert.True(ScanGoesOnWhileABoxIsOpen("Pelranix Warning", delegate {
+				licence = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "ライセンス情報");
+				if (licence != null && !clicked) {
+					clicked = true;
+					licence.Controls.OfType<TextBox>().First().Text = "made-up";
+					licence.Controls.OfType<Button>().First().PerformClick();		// 登録: the box stays open
+				}
+				return false;
+			}));
+			licence.Close();
+		}
+
+		[Fact]
+		public void TheScanGoesOnWhileABoxOfAWindowMessageIsOpen()
+		{
+			SettingFileNames names = SettingFileNames.GetInstance();
+			try {
+				names.BaseSettingFile = "no-such-setting.txt";
+				PelranixTools.PelranixPostMessage(2306, IntPtr.Zero, IntPtr.Zero);		// WM_PELRANIX_MAIN_RELOAD_SETTING
+				Assert.True(ScanGoesOnWhileABoxIsOpen("Pelranix Error", () => false));
+			} finally {
+				names.BaseSettingFile = "PelranixSetting.txt";
+				PelranixReadSetting.ReGetInstance();
+			}
 		}
 	}
 }

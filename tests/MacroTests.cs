@@ -82,13 +82,9 @@ namespace Pelranix.Tests
 				foreach (byte k in keys) PelranixWinAPI.keybd_event(k, 0, PelranixWinAPI.KEYEVENTF_KEYUP, IntPtr.Zero);
 			}
 			// the abort posted to the main window ends the message loop
-			int exitCode = 0;
-			bool idle, running = true;
-			for (int i = 0; i < 50 && running; i++) {
-				running = Pelranix.Main.Program.DoEvents(out idle, ref exitCode);
-				Thread.Sleep(10);
-			}
-			Assert.False(running);
+			Stopwatch watch = Stopwatch.StartNew();
+			Keyboard.Pump(3000);
+			Assert.True(watch.ElapsedMilliseconds < 3000);
 		}
 
 		[Fact]

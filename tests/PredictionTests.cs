@@ -94,6 +94,11 @@ namespace Pelranix.Tests
 			for (int i = 0; i < 3; i++, key = PelranixKeybConf.GetNextKey(key, false)) {
 				Assert.Equal(candidates[i], Keyboard.Name(key));
 			}
+			// クリア empties the reading box and the candidate row at once
+			Keyboard.Macro("ClearRead()");
+			Keyboard.PumpUntil(() => PelranixKeybConf.GetTopKey(conf.YosokuKey) == IntPtr.Zero);
+			Assert.Equal(IntPtr.Zero, PelranixKeybConf.GetTopKey(conf.YosokuKey));
+			Assert.Equal("", Keyboard.Name(conf.YomiKey));
 
 			PelranixOprtPred oprt = PelranixOprtPred.GetInstance();
 			PelranixOprtPred.PelranixOprtTrans(0);

@@ -1451,6 +1451,7 @@ namespace Pelranix.Main
 			case (WM_IPC_TRANS_MACRO_TRANS_CLEAR):					// macro(Pete出力クリア)
 				PelranixWordPred.TransClearRead();
 				PelranixHardKeyb.HardKeybDirectClearRead();
+				PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_YOSOKU_SHOW, IntPtr.Zero, IntPtr.Zero);
 				break;
 
 			case (WM_IPC_TRANS_MACRO_TRANS_MODE_SW1):				// macro(全出力モード)

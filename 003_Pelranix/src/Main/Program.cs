@@ -39,24 +39,55 @@ namespace Pelranix.Main
 
 		public static IntPtr hInstance = Marshal.GetHINSTANCE(typeof(Program).Module);
 
+		private static bool quit;
+		private static int exitCode;
+
 		/// <summary>
-		///	待っている Win32 のメッセージを送り、WinForms のメッセージを処理する。WM_QUIT なら false
+		///	待っている Win32 のメッセージを送る。WM_QUIT を受けた後は、開いているモーダルループ
+		///	(メッセージボックスなど) を閉じる
 		/// </summary>
-		internal static bool DoEvents(out bool idle, ref int exitCode)
+		private static void DispatchMessages()
 		{
 			MSG msg;
-			idle = true;
-			while (PeekMessage(out msg, IntPtr.Zero, 0, 0, PM_REMOVE)) {
-				idle = false;
+			while (!quit && PeekMessage(out msg, IntPtr.Zero, 0, 0, PM_REMOVE)) {
 				if (msg.message == WM_QUIT) {
+					quit = true;
 					exitCode = msg.wParam.ToInt32();
-					return false;
+				} else {
+					TranslateMessage(ref msg);
+					DispatchMessage(ref msg);
 				}
-				TranslateMessage(ref msg);
-				DispatchMessage(ref msg);
 			}
-			Application.DoEvents();
-			return true;
+			if (quit) {
+				foreach (Form form in Application.OpenForms) {
+					if (form.Modal) {
+						form.Close();
+						break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		///	Win32 のメッセージと WinForms のメッセージを WM_QUIT まで処理し、その終了コードを返す。
+		///	Win32 のメッセージはメインスレッドのタイマーで送るので、WinForms のモーダルループの間も送られる。
+		///	タイマーは二つ: 一方が送ったメッセージの処理中にメッセージボックスが開いても、もう一方が送る
+		/// </summary>
+		internal static int Run()
+		{
+			quit = false;
+			using (System.Windows.Forms.Timer pump = new System.Windows.Forms.Timer(), inner = new System.Windows.Forms.Timer()) {
+				foreach (System.Windows.Forms.Timer timer in new System.Windows.Forms.Timer[] { pump, inner }) {
+					timer.Interval = 10;
+					timer.Tick += delegate { DispatchMessages(); };
+					timer.Start();
+				}
+				while (!quit) {
+					Application.DoEvents();
+					Thread.Sleep(10);
+				}
+			}
+			return exitCode;
 		}
 
 		[STAThread]
@@ -67,14 +98,7 @@ namespace Pelranix.Main
 				return 1;
 			}
 
-			// Win32 のメッセージと WinForms のメッセージを WM_QUIT まで処理する
-			int exitCode = 0;
-			bool idle;
-			while (DoEvents(out idle, ref exitCode)) {
-				if (idle) {
-					Thread.Sleep(10);
-				}
-			}
+			int exitCode = Run();
 
 			pelranix.Finalize();
 			// The shared-memory objects say goodbye on the console when finalized at the very end,
