@@ -148,7 +148,8 @@ namespace Pelranix.Tests
 		[Fact]
 		public void ChannelRetriesRunOutAndAbortStopsAWait()
 		{
-			Channel channel = new Channel("test-alone" + Process.GetCurrentProcess().Id);
+			string id = "test-alone" + Process.GetCurrentProcess().Id;
+			Channel channel = new Channel(id);
 			Assert.True(channel.Initialize());
 			try {
 				// nothing written by the other side: the reads run out
@@ -172,6 +173,13 @@ namespace Pelranix.Tests
 				channel.ThreadExit();
 				Assert.True(reader.Join(2000));
 				Assert.Null(result);
+
+				// both sides taken: a third fails and leaves the library set up for the two
+				Channel other = new Channel(id);
+				Assert.True(other.Initialize());
+				Assert.False(new Channel(id).Initialize());
+				Assert.True(new WelbeVio().InitCheck());
+				other.Finalize();
 			} finally {
 				channel.Finalize();
 			}

@@ -109,7 +109,8 @@ namespace Pelranix.Common.CommonMemory
 		{
 			// Library-wide init runs only if not done yet, so several instances in one process can
 			// share it.
-			if (!comnMem.InitCheck())
+			bool initHere = !comnMem.InitCheck();
+			if (initHere)
 			{
 				if (!comnMem.Init())
 				{
@@ -121,8 +122,11 @@ namespace Pelranix.Common.CommonMemory
 			if (ret < 0)
 			{
 				// Undoes the Init above when Create fails, so a failed Initialize leaves no open
-				// library state from this call.
-				comnMem.Finish();
+				// library state from this call; an Init done by another instance stays.
+				if (initHere)
+				{
+					comnMem.Finish();
+				}
 				return false;
 			}
 
