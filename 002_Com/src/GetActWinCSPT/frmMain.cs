@@ -96,6 +96,7 @@ namespace GetActWinCSPT
 
         private string Process_Check_5()
         {
+            Process p = null;
             try
             {
                 IntPtr hWndActive = WinAPI.GetForegroundWindow();
@@ -122,8 +123,8 @@ namespace GetActWinCSPT
 
                     // An unchanged window is normally skipped, but a frame host is re-read every
                     // tick because its hosted core window can change without the frame handle
-                    // changing.
-                    if (proc_ClassName.IndexOf("ApplicationFrameHost") < 0)
+                    // changing; this form itself is always skipped.
+                    if (proc_ClassName.IndexOf("ApplicationFrameHost") < 0 || hWndActive == this.Handle)
                     {
                         return "";
                     }
@@ -179,7 +180,7 @@ namespace GetActWinCSPT
                 WinAPI.GetWindowThreadProcessId(hWndActive, out procID);
                 // Throws if the process has already exited; the catch below turns that into an
                 // empty result, so the tick is skipped.
-                Process p = Process.GetProcessById(procID);
+                p = Process.GetProcessById(procID);
 
                 // The published value is "class process", e.g. "Notepad notepad".
                 proc_ClassName += " " + p.ProcessName;
@@ -192,8 +193,12 @@ namespace GetActWinCSPT
                 int nCount = 0;
                 string sMsg = "GetProcesses() All";
 
+                // The module path of an elevated process or one of the other bitness cannot be
+                // read; the window is still published, with an empty path in the memo.
+                string sFileName = "";
+                try { sFileName = p.MainModule.FileName; } catch (Exception) { }
                 sMsg += "\r\n " + string.Format("nCount[{0:D2}]\r\n  PID=0x{1:X8}\r\n  PN={2}\r\n  FN={3}",
-                                    nCount, p.Id, p.ProcessName, p.MainModule.FileName);
+                                    nCount, p.Id, p.ProcessName, sFileName);
                 sMsg += "\r\n Cl=" + proc_ClassName;
                 sMsg += "\r\n Ti=" + sWindowText;
 
@@ -204,12 +209,21 @@ namespace GetActWinCSPT
 
                 return "";
             }
+            finally
+            {
+                // The process handle opened for the module path is closed on every path.
+                if (p != null)
+                {
+                    p.Dispose();
+                }
+            }
 
             return proc_ClassName;
         }
 
         private string Process_Check_5_new()
         {
+            Process p = null;
             try
             {
                 IntPtr hWndActive = WinAPI.GetForegroundWindow();
@@ -282,7 +296,7 @@ namespace GetActWinCSPT
 
                 int procID;
                 WinAPI.GetWindowThreadProcessId(hWndActive, out procID);
-                Process p = Process.GetProcessById(procID);
+                p = Process.GetProcessById(procID);
 
                 // Unlike Process_Check_5, the process name is appended only for these two classes,
                 // so other windows publish the bare class name.
@@ -290,7 +304,8 @@ namespace GetActWinCSPT
                 {
                     case "ApplicationManager_DesktopShellWindow":
                         return "";
-                    case "ApplicationFrameWindow ApplicationFrameHost":
+                    // A frame whose core window was not found keeps its own class here.
+                    case "ApplicationFrameWindow":
                         return "";
                     case "Chrome_WidgetWin_1":
                     case "Windows.UI.Core.CoreWindow":
@@ -303,8 +318,12 @@ namespace GetActWinCSPT
                 int nCount = 0;
                 string sMsg = "GetProcesses() All";
 
+                // The module path of an elevated process or one of the other bitness cannot be
+                // read; the window is still published, with an empty path in the memo.
+                string sFileName = "";
+                try { sFileName = p.MainModule.FileName; } catch (Exception) { }
                 sMsg += "\r\n " + string.Format("nCount[{0:D2}]\r\n  PID=0x{1:X8}\r\n  PN={2}\r\n  FN={3}",
-                                    nCount, p.Id, p.ProcessName, p.MainModule.FileName);
+                                    nCount, p.Id, p.ProcessName, sFileName);
                 sMsg += "\r\n Cl=" + proc_ClassName;
                 sMsg += "\r\n Ti=" + sWindowText;
 
@@ -314,6 +333,14 @@ namespace GetActWinCSPT
             {
 
                 return "";
+            }
+            finally
+            {
+                // The process handle opened for the module path is closed on every path.
+                if (p != null)
+                {
+                    p.Dispose();
+                }
             }
 
             return proc_ClassName;

@@ -335,8 +335,8 @@ namespace Com.WinAPI.Process
         {
             string sbtmp = "";
 
-            // Windows
-            if ((nWinStyle & WinAPI.WS_OVERLAPPED) != 0)
+            // Windows: WS_OVERLAPPED is zero, an overlapped window is neither popup nor child
+            if ((nWinStyle & (WinAPI.WS_POPUP | WinAPI.WS_CHILD)) == 0)
             { sbtmp += "WS_OVERLAPPED/"; }
 
             if ((nWinStyle & WinAPI.WS_POPUP) != 0)
