@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Com.WinAPI;
 using Pelranix.CapsuleDll.Display;
 using Pelranix.CapsuleDll.Lowlevel;
+using Pelranix.Data;
 using Pelranix.Function;
 using Xunit;
 
@@ -53,10 +54,20 @@ namespace Pelranix.Tests
 		}
 
 		[Fact]
-		public void APhraseIsLeftOnTheClipboardToPaste()
+		public void APhraseIsPastedIntoTheProgramInFront()
 		{
-			new PelranixWin().SendStr("日本語の文");
-			Assert.Equal("日本語の文", Clipboard.GetText());
+			using (Form form = new Form())
+			using (TextBox box = new TextBox()) {
+				form.Controls.Add(box);
+				form.Show();
+				Keyboard.PumpUntil(() => WinAPI.IsWindowVisible(form.Handle));
+				WinAPI.SetForegroundWindow(form.Handle);
+				box.Focus();
+				new PelranixWin().SendStr("日本語の文");
+				Assert.Equal("日本語の文", Clipboard.GetText());
+				Keyboard.PumpUntil(() => box.Text != "");
+				Assert.Equal("日本語の文", box.Text);
+			}
 		}
 
 		[Fact]
@@ -67,6 +78,42 @@ namespace Pelranix.Tests
 			Assert.Equal(130u, Keyboard.Id(conf.HomeKey));
 			Keyboard.Macro("SetHome(101)");
 			Assert.Equal(101u, Keyboard.Id(conf.HomeKey));
+
+			IntPtr url = conf.UYosokuKey, urlReading = conf.UrlYomiKey;
+			try {
+				PelranixTools.PelranixSendMessage(2324, Keyboard.Key(130), IntPtr.Zero);		// WM_PELRANIX_KEYB_UYOSOKU_CHANGE
+				Assert.Equal(Keyboard.Key(130), conf.UYosokuKey);
+				Assert.Equal(urlReading, conf.UrlYomiKey);
+			} finally {
+				conf.UYosokuKey = url;
+			}
+		}
+
+		[Fact]
+		public void AMouseMacroMovesThePointer()
+		{
+			System.Drawing.Point before = Cursor.Position;
+			Keyboard.Macro("Mouse(MouseMove:50:40)");
+			Assert.Equal(new System.Drawing.Point(before.X + 50, before.Y + 40), Cursor.Position);
+		}
+
+		[Fact]
+		public void LoadSettingReadsTheFileItNamesElseTheSameAgain()
+		{
+			SettingFileNames names = SettingFileNames.GetInstance();
+			string other = Path.GetFullPath("other-setting.txt");
+			try {
+				File.WriteAllText(other, "ProcessOnQuit=\"xterm\"\n");
+				Keyboard.Macro("LoadSetting(" + other + ")");
+				Assert.Equal("xterm", PelranixReadSetting.GetInstance().ProcessOnQuit);
+				Keyboard.Macro("LoadSetting()");
+				Assert.Equal(other, names.BaseSettingFile);
+				Assert.True(PelranixReadSetting.GetInstance().GoodReadSetting);
+			} finally {
+				names.BaseSettingFile = "PelranixSetting.txt";
+				PelranixReadSetting.ReGetInstance();
+				File.Delete(other);
+			}
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Pelranix.CapsuleDll.Display;
@@ -32,6 +33,7 @@ namespace Pelranix.Tests
 		{
 			word.Yomi = "かんじ";
 			Assert.Contains("漢字", word.Convert());
+			Assert.Equal(2, word.Convert(2).Length);
 
 			word.ModeUserOnly = true;
 			word.Yomi = "よろしく";
@@ -64,6 +66,12 @@ namespace Pelranix.Tests
 			PelranixOprtPred.PredStudy("X003", oprt.GetNameFromCode("X003"));
 			Assert.Equal("X003", oprt.Convert()[0].code);
 			Assert.Null(oprt.GetCodeFromMacro("Direct(Q)"));
+
+			// a choice without its "code<TAB>name" is ignored, and the keyboard goes on
+			Keyboard.Macro("PTranslateI(X001)");
+			Stopwatch watch = Stopwatch.StartNew();
+			Keyboard.Pump(300);
+			Assert.True(watch.ElapsedMilliseconds >= 300);
 		}
 
 		[Fact]
@@ -78,6 +86,7 @@ namespace Pelranix.Tests
 			}
 			SetReading("");
 			UrlCandidate first = url.Convert()[0];
+			Assert.Single(url.Convert(1));
 			Assert.Equal("例のページ", first.title);
 			Assert.Equal("http://localhost/example", url.GetUrlFromCode(first.code));
 		}

@@ -1301,7 +1301,8 @@ EXPORT BOOL WINAPI mouse_event(DWORD flags, LONG dx, LONG dy, DWORD data, uintpt
     return TRUE;
 }
 
-/* INPUT as the program lays it out: type at 0, then the union at 4 (32-bit Windows). */
+/* INPUT as Win32 lays it out: type at 0, then the union at the alignment of its pointer
+ * member (4 in a 32-bit process, 8 in a 64-bit one). */
 EXPORT UINT WINAPI SendInput(UINT n, const BYTE *inputs, int size)
 {
     UINT i;
@@ -1310,7 +1311,7 @@ EXPORT UINT WINAPI SendInput(UINT n, const BYTE *inputs, int size)
     for (i = 0; i < n; i++) {
         const BYTE *p = inputs + (size_t)i * size;
         memcpy(&type, p, 4);
-        memcpy(v, p + 4, 16);
+        memcpy(v, p + sizeof(void *), 16);
         if (type == INPUT_KEYBOARD) {
             KeyEvent((BYTE)(v[0] & 0xFFFF), v[1]);
         } else if (type == INPUT_MOUSE) {

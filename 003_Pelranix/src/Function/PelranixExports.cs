@@ -314,11 +314,11 @@ namespace Pelranix.Function
             Boolean Killflag = false;
             int sec = 0;
 
-            hWnd0 = PelranixWinAPI.GetTopWindow(PelranixWinAPI.GetDesktopWindow());
             // Repeats the top-level window walk for up to 30 passes, continuing only while the
-            // previous pass closed something.
+            // previous pass closed something; each pass starts again at the top window.
             for (; sec < 30; sec++)
             {
+                hWnd0 = PelranixWinAPI.GetTopWindow(PelranixWinAPI.GetDesktopWindow());
                 while (hWnd0 != IntPtr.Zero)
                 {
                     hWnd = hWnd0;

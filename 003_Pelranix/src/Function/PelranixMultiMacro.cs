@@ -43,12 +43,13 @@ namespace Pelranix.Function
 		/// <param name="start">開始位置</param>
 		public PelranixMultiMacro(int start)
 		{
-			// Outside the range every field stays -1 and pelranixMacros stays null.
+			// Outside the range every field stays -1 and pelranixMacros stays null. Near the end of
+			// the handle table the instance gets only the slots that are left.
 			if ( start >= 0 && start < PelranixMacro.PELRANIX_MACROHANDLE_MAX )
 			{
 				macropointer = start;
 				macropointerstart = start;
-				macropointermultiple = PELRANIX_MULTIMACRO_MAX;
+				macropointermultiple = Math.Min( PELRANIX_MULTIMACRO_MAX, PelranixMacro.PELRANIX_MACROHANDLE_MAX - start );
 				pelranixMacros = new PelranixMacro[PelranixMacro.PELRANIX_MACROHANDLE_MAX];
 
 				MacroClassInitial();
@@ -126,7 +127,7 @@ namespace Pelranix.Function
 						else
 						{
 							// マクロポインタをオーバーフローしている
-							if ( macropointer >= (macropointermultiple-1) )
+							if ( macropointer >= (macropointerstart+macropointermultiple-1) )
 							{
 								PelranixLogOut.WriteLog ( "MultiMacroExec", "Overflow" );
 								return false;
@@ -175,9 +176,9 @@ namespace Pelranix.Function
 		/// <returns>終了化状態</returns>
 		public bool Finalize() 
 		{
-			// The loop uses macropointermultiple as the end index, the same absolute bound as in
-			// MultiMacroExecStart.
-			for ( int i=macropointerstart; i<macropointermultiple; i++ )
+			// The loop covers the instance's own slots, from its start for macropointermultiple
+			// slots, the same bound as in MultiMacroExecStart.
+			for ( int i=macropointerstart; i<macropointerstart+macropointermultiple; i++ )
 			{
 				if ( pelranixMacros[i] != null )
 				{
@@ -243,7 +244,7 @@ namespace Pelranix.Function
 
 						pelranixMacros[macropointer].Finalize();
 						pelranixMacros[macropointer] = null;
-						if ( macropointer > 0 )
+						if ( macropointer > macropointerstart )
 						{
 							macropointer--;
 						}
@@ -272,7 +273,7 @@ namespace Pelranix.Function
 				{
 					pelranixMacros[macropointer].Finalize();
 					pelranixMacros[macropointer] = null;
-					if ( macropointer > 0 )
+					if ( macropointer > macropointerstart )
 					{
 						macropointer--;
 					}

@@ -206,13 +206,13 @@ namespace Pelranix.Function
                 PelranixWinAPI.INPUT Key_data = new PelranixWinAPI.INPUT();
                 //CTRL
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
                 // The same INPUT value is reused for each event, so every field is set again
                 // before each send.
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
-                Key_data.ki.dwFlags = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
+                Key_data.u.ki.dwFlags = 0;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
             //送信前に空白時間による待機
@@ -221,11 +221,11 @@ namespace Pelranix.Function
                 System.Threading.Thread.Sleep(50);
                 //'V'
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = ukpVk;
-                Key_data.ki.dwFlags = 0;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = ukpVk;
+                Key_data.u.ki.dwFlags = 0;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
             //送信前に空白時間による待機
@@ -234,12 +234,12 @@ namespace Pelranix.Function
                 System.Threading.Thread.Sleep(50);
                 //'V'
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = ukpVk;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = ukpVk;
                 // Only dwFlags differs from the key-down event above.
-                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
             //送信前に空白時間による待機
@@ -248,13 +248,13 @@ namespace Pelranix.Function
                 System.Threading.Thread.Sleep(50);
                 //CTRL
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
                 // Lifting Ctrl last ends the paste chord. If this is left out, Ctrl stays down in
                 // the target.
-                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
 
@@ -265,44 +265,44 @@ namespace Pelranix.Function
                     // BSキー
                     PelranixWinAPI.INPUT Key_data2 = new PelranixWinAPI.INPUT();
                     Key_data2.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                    Key_data2.ki.wScan = 0;
-                    Key_data2.ki.time = 0;
-                    Key_data2.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                    Key_data2.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
-                    Key_data2.ki.dwFlags = 0;
+                    Key_data2.u.ki.wScan = 0;
+                    Key_data2.u.ki.time = 0;
+                    Key_data2.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                    Key_data2.u.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
+                    Key_data2.u.ki.dwFlags = 0;
                     // sending is guaranteed only if use INPUT.
                     PelranixWinAPI.SendInputR(1, ref Key_data2, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                     //送信前に空白時間による待機
                     System.Threading.Thread.Sleep(5);
                     //
                     Key_data2.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                    Key_data2.ki.wScan = 0;
-                    Key_data2.ki.time = 0;
-                    Key_data2.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                    Key_data2.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
-                    Key_data2.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                    Key_data2.u.ki.wScan = 0;
+                    Key_data2.u.ki.time = 0;
+                    Key_data2.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                    Key_data2.u.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
+                    Key_data2.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                     // sending is guaranteed only if use INPUT.
                     PelranixWinAPI.SendInputR(1, ref Key_data2, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                     // BSキー
                     System.Threading.Thread.Sleep(100);
                     //
                     Key_data2.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                    Key_data2.ki.wScan = 0;
-                    Key_data2.ki.time = 0;
-                    Key_data2.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                    Key_data2.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
-                    Key_data2.ki.dwFlags = 0;
+                    Key_data2.u.ki.wScan = 0;
+                    Key_data2.u.ki.time = 0;
+                    Key_data2.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                    Key_data2.u.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
+                    Key_data2.u.ki.dwFlags = 0;
                     // sending is guaranteed only if use INPUT.
                    PelranixWinAPI.SendInputR(1, ref Key_data2, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                    //送信前に空白時間による待機
                    System.Threading.Thread.Sleep(5);
                    //
                    Key_data2.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                   Key_data2.ki.wScan = 0;
-                   Key_data2.ki.time = 0;
-                   Key_data2.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                   Key_data2.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
-                   Key_data2.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                   Key_data2.u.ki.wScan = 0;
+                   Key_data2.u.ki.time = 0;
+                   Key_data2.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                   Key_data2.u.ki.wVk = (ushort)PelranixTools.VEC.VK_BACK;
+                   Key_data2.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                    // sending is guaranteed only if use INPUT.
                    PelranixWinAPI.SendInputR(1, ref Key_data2, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                 }
@@ -565,12 +565,12 @@ namespace Pelranix.Function
                             // Key_data is filled once and only dwFlags is chosen by the held
                             // state.
                             Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                            Key_data.ki.wScan = 0;
-                            Key_data.ki.time = 0;
-                            Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                            Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
+                            Key_data.u.ki.wScan = 0;
+                            Key_data.u.ki.time = 0;
+                            Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                            Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
                             if (ControlFlag == false){
-                                Key_data.ki.dwFlags = 0;
+                                Key_data.u.ki.dwFlags = 0;
                                 // sending is guaranteed only if use INPUT.
                                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                 ControlFlag = true;
@@ -578,7 +578,7 @@ namespace Pelranix.Function
                                 System.Threading.Thread.Sleep(50);
                             } else {
                                 System.Threading.Thread.Sleep(50);
-                                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                                 // sending is guaranteed only if use INPUT.
                                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                 ControlFlag = false;
@@ -587,12 +587,12 @@ namespace Pelranix.Function
                             break;
                         case (byte)PelranixTools.VEC.VK_MENU: //回数解除
                             Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                            Key_data.ki.wScan = 0;
-                            Key_data.ki.time = 0;
-                            Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                            Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
+                            Key_data.u.ki.wScan = 0;
+                            Key_data.u.ki.time = 0;
+                            Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                            Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
                             if (AltFlag == false){
-                                Key_data.ki.dwFlags = 0;
+                                Key_data.u.ki.dwFlags = 0;
                                 // sending is guaranteed only if use INPUT.
                                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                 AltFlag = true;
@@ -600,7 +600,7 @@ namespace Pelranix.Function
                                 System.Threading.Thread.Sleep(50);
                             } else {
                                 System.Threading.Thread.Sleep(50);
-                                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                                 // sending is guaranteed only if use INPUT.
                                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                 AltFlag = false;
@@ -779,11 +779,11 @@ namespace Pelranix.Function
                                         // ReleaseSpecialKeys or a held-mode release sends the
                                         // key-up.
                                         Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                                        Key_data.ki.wScan = 0;
-                                        Key_data.ki.time = 0;
-                                        Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                                        Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
-                                        Key_data.ki.dwFlags = 0;
+                                        Key_data.u.ki.wScan = 0;
+                                        Key_data.u.ki.time = 0;
+                                        Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                                        Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
+                                        Key_data.u.ki.dwFlags = 0;
                                         // sending is guaranteed only if use INPUT.
                                         PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                         AltFlag = true;
@@ -803,9 +803,10 @@ namespace Pelranix.Function
                                         if (VkCode == (byte)PelranixTools.VEC.VK_LBUTTON){
                                             PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_LEFTDOWN, 0, 0, 0, IntPtr.Zero);
                                             PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_LEFTUP, 0, 0, 0, IntPtr.Zero);
+                                        } else if (VkCode == (byte)PelranixTools.VEC.VK_MBUTTON){
+                                            PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_MIDDLEDOWN, 0, 0, 0, IntPtr.Zero);
+                                            PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_MIDDLEUP, 0, 0, 0, IntPtr.Zero);
                                         } else {
-                                            // VK_MBUTTON also ends up here and is sent as a right
-                                            // click.
                                             PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_RIGHTDOWN, 0, 0, 0, IntPtr.Zero);
                                             PelranixWinAPI.mouse_eventR(PelranixWinAPI.MOUSEEVENTF_RIGHTUP, 0, 0, 0, IntPtr.Zero);
                                         }
@@ -849,21 +850,21 @@ namespace Pelranix.Function
                                         SendKeys.SendWait("");
                                         Thread.Sleep(0);
                                         Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                                        Key_data.ki.wScan = 0;
-                                        Key_data.ki.time = 0;
-                                        Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                                        Key_data.ki.wVk = VkCode;
-                                        Key_data.ki.dwFlags = 0;
+                                        Key_data.u.ki.wScan = 0;
+                                        Key_data.u.ki.time = 0;
+                                        Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                                        Key_data.u.ki.wVk = VkCode;
+                                        Key_data.u.ki.dwFlags = 0;
                                         PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                         // 10 ms between down and up, so the target sees a normal
                                         // press.
                                         Thread.Sleep(10);
                                         Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                                        Key_data.ki.wScan = 0;
-                                        Key_data.ki.time = 0;
-                                        Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                                        Key_data.ki.wVk = VkCode;
-                                        Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                                        Key_data.u.ki.wScan = 0;
+                                        Key_data.u.ki.time = 0;
+                                        Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                                        Key_data.u.ki.wVk = VkCode;
+                                        Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                                         PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                                         if (NonReleaseFlag == false){
                                             PelranixLogOut.WriteLog("DirectElse", "PressSpecialKeys");
@@ -959,12 +960,12 @@ namespace Pelranix.Function
             if (ControlFlag == true){
                 PelranixWinAPI.INPUT Key_data = new PelranixWinAPI.INPUT();
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_CONTROL;
                 // Only a key-up is sent for Ctrl.
-                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                 ControlFlag = false;
@@ -1008,11 +1009,11 @@ namespace Pelranix.Function
             if (AltFlag == true){
                 PelranixWinAPI.INPUT Key_data = new PelranixWinAPI.INPUT();
                 Key_data.type = PelranixWinAPI.INPUT.INPUT_KEYBOARD;
-                Key_data.ki.wScan = 0;
-                Key_data.ki.time = 0;
-                Key_data.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
-                Key_data.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
-                Key_data.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
+                Key_data.u.ki.wScan = 0;
+                Key_data.u.ki.time = 0;
+                Key_data.u.ki.dwExtraInfo = PelranixWinAPI.GetMessageExtraInfo();
+                Key_data.u.ki.wVk = (ushort)PelranixTools.VEC.VK_MENU;
+                Key_data.u.ki.dwFlags = PelranixWinAPI.KEYEVENTF_KEYUP;
                 // sending is guaranteed only if use INPUT.
                 PelranixWinAPI.SendInputR(1, ref Key_data, Marshal.SizeOf(typeof(PelranixWinAPI.INPUT)));
                 AltFlag = false;
@@ -1038,8 +1039,7 @@ namespace Pelranix.Function
         // マウスイベントの実行
         public void WinMouseKey(string arg, Boolean ClearSpecialKeys)
         {
-            // Sends a mouse action by name. Names that are not mouse actions are sent as keys with
-            // the latched modifiers.
+            // Sends a mouse action by name. A name that is no mouse action sends nothing.
             System.Threading.Thread.Sleep(1);
             this.PelranixMouseEvent(arg, ClearSpecialKeys);
             PelranixLogOut.AddCounter(PelranixDefs.C_KEYIN, false);
@@ -1141,7 +1141,8 @@ namespace Pelranix.Function
                     // Uses a fixed 10-pixel step and ignores any step size given in the string.
                     this.mouseCursorMove(VkCode, 10);
                     break;
-                // Backspace is never sent from this path.
+                // Backspace is never sent from this path, nor anything for an unknown name (0).
+                case 0:
                 case (byte)PelranixTools.VEC.VK_BACK:    //BSは無視
                     break;
                 default:
@@ -1149,8 +1150,8 @@ namespace Pelranix.Function
                     if (NonReleaseFlag == false){
                         this.PressSpecialKeys(false); //Special Key Down
                     }
-                    // Codes that are not mouse actions, including 0 for an unknown name, are sent
-                    // here as a keybd_event tap wrapped in the latched modifiers.
+                    // Other codes that are not mouse actions are sent here as a keybd_event tap
+                    // wrapped in the latched modifiers.
                     PelranixWinAPI.keybd_eventR(VkCode, 0, 0, (IntPtr)0);
                     PelranixWinAPI.keybd_eventR(VkCode, 0, PelranixWinAPI.KEYEVENTF_KEYUP, (IntPtr)0);
                     if (NonReleaseFlag == false){

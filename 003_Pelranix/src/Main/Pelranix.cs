@@ -263,9 +263,8 @@ namespace Pelranix.Main
 
 			//	ȂgnđȏꍇŁAIꍇFALSEɂȂĂ
 			if (!petereadsetting.Equals(null)) {
-				// Toggled again only if on; this undoes the toggle made at start. The timer-only
-				// case enabled at start is not undone here.
-				if (petereadsetting.MultiSwitch) {
+				// Toggled again on the same condition as at start, which this undoes.
+				if (petereadsetting.MultiSwitch || (petereadsetting.TimerFlag && petereadsetting.TimerInterval > 0)) {
 					PelranixHardKeyb.HardKeybToggleMultiSwitch();
 				}
 				if (petereadsetting.HardKeyFlag) {

@@ -297,7 +297,7 @@ namespace Pelranix.Main
 				break;
 
 			case WM_PELRANIX_MAIN_MACRO_RELOAD_SETTING:		//# macro(設定再読み込み)
-				if (pointer != 0)
+				if (pointer == 0 || Marshal.PtrToStringAnsi(new IntPtr(pointer)).Length == 0)
 				{
 					petewin.ReloadSettings();
 				}
@@ -468,7 +468,7 @@ namespace Pelranix.Main
 				break;
 
 			case WM_PELRANIX_KEYB_UYOSOKU_CHANGE:
-				peteconf.UrlYomiKey   = (IntPtr)wParam;
+				peteconf.UYosokuKey   = (IntPtr)wParam;
 				break;
 
 			case WM_PELRANIX_KEYB_YOMI_CHANGE:
@@ -1443,6 +1443,7 @@ namespace Pelranix.Main
 				{
 					PelranixWordPred.TransAddRead(time);
 				}
+				Marshal.FreeCoTaskMem(time);
 
 				PelranixWordPred.PelranixWordTrans(0);
 				PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_YOSOKU_SHOW, IntPtr.Zero, new IntPtr(1)); // SHIFT処理
@@ -1623,6 +1624,7 @@ namespace Pelranix.Main
 
 				hPointer = Marshal.StringToHGlobalAnsi(CurForeName);
 				PelranixTools.PelranixSendMessage(WM_IPC_PREDKEY_GETAPPENTRY_FROM_CARETNAME, hPointer, IntPtr.Zero);
+				Marshal.FreeHGlobal(hPointer);
 				break;
 
 			case WM_IPC_PREDKEY_GETAPPENTRY_FROM_CARETNAME:
@@ -1700,7 +1702,8 @@ namespace Pelranix.Main
 
 				petewin.ReleaseSpecialKeys();
 
-				if (pointer != 0)
+				// The argument is "code<TAB>name"; one without a tab is ignored.
+				if (pointer != 0 && Marshal.PtrToStringAnsi(new IntPtr(pointer)).IndexOf("\t") >= 0)
 				{
 					string szTemp = Marshal.PtrToStringAnsi(new IntPtr(pointer));
 
@@ -1708,6 +1711,7 @@ namespace Pelranix.Main
 					string ResultString = szTemp.Substring((szTemp.IndexOf("\t") + 1), szTemp.Length - szTemp.IndexOf("\t") - 1);
 					ptr = Marshal.StringToHGlobalAnsi(predread.GetMacroFromCode(CompString));
 					PelranixTools.PelranixSendMessage(WM_PELRANIX_KEYB_MACRO_EXEC, ptr, IntPtr.Zero);
+					Marshal.FreeHGlobal(ptr);
 					PelranixOprtPred.PredStudy(CompString, ResultString);
 					PelranixOprtPred.PelranixOprtTrans(0);
 					PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_PYOSOKU_SHOW, IntPtr.Zero, IntPtr.Zero);

@@ -83,19 +83,17 @@ namespace Pelranix.Main
 					// ЂȂőJԂA͂// ͓ǂݍ܂
 					while ((lineString = streamReader.ReadLine()) != null) {
 						if (!(lineString == "") && !(lineString[0] == '#')) {
-							// Every matching line overwrites retstr, so the last match in the file
-							// wins.
+							// Every line whose key, before '=', is the tag overwrites retstr, so the
+							// last match in the file wins.
 							int idx = lineString.IndexOf(sTagCD);
-							if (idx >= 0) {
+							if (idx >= 0 && lineString.Split('=')[0].Trim() == sTagCD) {
 								int start = idx + sTagCD.Length;
 								if (start < lineString.Length) {
 									retstr = lineString.Substring(start);
-									// Trim returns a new string and its result is discarded here,
-									// so leading spaces before '=' stay and make the value come
-									// back empty.
-									retstr.Trim();
-									if (retstr[0] == '=') {
-										retstr = retstr.Substring(1);
+									// Spaces around '=' are dropped.
+									retstr = retstr.Trim();
+									if (retstr.StartsWith("=")) {
+										retstr = retstr.Substring(1).Trim();
 										// Strips double quotes at both ends, so "abc" in the file
 										// yields abc.
 										retstr = retstr.Trim(END_OF_PARAMETER);

@@ -194,23 +194,30 @@ namespace Pelranix.CapsuleDll.Lowlevel
 		//* 構造体
 		//*----------------------
 		// ed 2012-05-29
-		[StructLayout(LayoutKind.Explicit)]
+		[StructLayout(LayoutKind.Sequential)]
 		public struct INPUT
 		{
 			/// <summary>
-			/// Explicit layout models the Win32 union: mi, ki and hi all start right after the
-			/// 4-byte type field. This matches the 32-bit layout; on 64-bit the union starts at
-			/// offset 8.
+			/// Sequential layout puts the union u after the 4-byte type field at the alignment of
+			/// its pointer member, as Win32 does: offset 4 in a 32-bit process, 8 in a 64-bit one.
 			/// </summary>
 			public const UInt32 INPUT_KEYBOARD = 1;
 
-			[FieldOffset(0)]
 			public UInt32 type;
-			[FieldOffset(4)]
+			public INPUTUNION u;
+		};
+
+		/// <summary>
+		/// The Win32 union of INPUT: mi, ki and hi all start at its beginning.
+		/// </summary>
+		[StructLayout(LayoutKind.Explicit)]
+		public struct INPUTUNION
+		{
+			[FieldOffset(0)]
 			public MOUSEINPUT mi;
-			[FieldOffset(4)]
+			[FieldOffset(0)]
 			public KEYBDINPUT ki;
-			[FieldOffset(4)]
+			[FieldOffset(0)]
 			public HARDWAREINPUT hi;
 		};
 
@@ -300,13 +307,13 @@ namespace Pelranix.CapsuleDll.Lowlevel
 			ref INPUT pInputs,
 		    int cbSize )
 		{
-			// Reads pInputs.ki even for mouse input; there the values are the overlapping bytes of
+			// Reads pInputs.u.ki even for mouse input; there the values are the overlapping bytes of
 			// mi.
-			string sWriteString = "(入力イベントの数=" + nInputs.ToString() + ",wVk=" + pInputs.ki.wVk.ToString() +")";
+			string sWriteString = "(入力イベントの数=" + nInputs.ToString() + ",wVk=" + pInputs.u.ki.wVk.ToString() +")";
 			PelranixLogOut.WriteLog("SendInputR", sWriteString);
 
-			uint uiVk = pInputs.ki.wVk;
-			uint uiFlags = pInputs.ki.dwFlags;
+			uint uiVk = pInputs.u.ki.wVk;
+			uint uiFlags = pInputs.u.ki.dwFlags;
 			PelranixLogOut.WriteKeyEvtLog ( "PELRANIX_KEY   ", uiVk, uiFlags );
 
 			return	SendInput( nInputs,

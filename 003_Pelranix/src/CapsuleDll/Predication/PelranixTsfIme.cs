@@ -31,13 +31,13 @@ namespace Pelranix.CapsuleDll.Predication{
 		extern static void TsfConvEnd();
 
 		//一文字のみ(ﾜｲﾄﾞ版)
-		[DllImport("PelranixTsfIme.dll")]
+		[DllImport("PelranixTsfIme.dll", CharSet = CharSet.Unicode)]
 		extern static bool TsfConvStartWideChar(string yomi);
 
 		[DllImport("PelranixTsfIme.dll")]
 		extern static bool TsfGetCandidateSizeWideChar(uint n,out IntPtr size);
 
-		[DllImport("PelranixTsfIme.dll")]
+		[DllImport("PelranixTsfIme.dll", CharSet = CharSet.Unicode)]
 		extern static bool TsfGetCandidateWideChar(uint n, StringBuilder buff);
 
 		//一文字のみ

@@ -234,7 +234,7 @@ namespace Pelranix.CapsuleDll.Predication{
 
 			int ret = UrlPredCandidateSeek(2, 0);
 			int i = 0;
-			while (ret != -1) {
+			while (ret != -1 && i < candCount) {
 				pelranixCandidates[i] = new UrlCandidate();
 				pelranixCandidates[i].code = this.GetCandidateNowCode();
 				pelranixCandidates[i].title = this.GetCandidateNowTitle();

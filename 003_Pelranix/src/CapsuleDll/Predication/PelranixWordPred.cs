@@ -316,16 +316,18 @@ namespace Pelranix.CapsuleDll.Predication
             // being appended to it.
             TransClearRead();	//Readのクリア
             // yomi is copied to unmanaged ANSI memory because TransAddRead takes a raw pointer.
-            TransAddRead(Marshal.StringToHGlobalAnsi(yomi));
+            IntPtr read = Marshal.StringToHGlobalAnsi(yomi);
+            TransAddRead(read);
+            Marshal.FreeHGlobal(read);
 
             // 実行
             uint candCount = (uint)PelranixWordTrans(max); // 出現頻度の多い順（混合辞書）
 
-            // The array is sized from the count PelranixWordTrans returns.
+            // The array is sized from the count PelranixWordTrans returns, and the walk stops there.
             pelranixCandidates = new string[candCount];
             // Member3までシーク
             int rr = PelranixWordPred.TransCandidateSeek(2, 0);
-            for (int i = 0; rr != -1; i++)
+            for (int i = 0; rr != -1 && i < candCount; i++)
             {
                 pelranixCandidates[i] = this.GetCandidateNow(); ; // MeberX文字列取得
                 rr = PelranixWordPred.TransCandidateSeek(4, 0); // next_member文字列取得
