@@ -410,7 +410,7 @@ namespace Pelranix.Common.CommonMemory
 		{
 			WriteStringCallbackStruct callbackStruct = new WriteStringCallbackStruct(writeData, responseCallback);
 			Thread myWriteThread = new Thread(new ParameterizedThreadStart(MemWriteAndReadThread));
-			myWriteThread.Start((Object)callbackStruct);
+			myWriteThread.Start(callbackStruct);
 		}
 		private void MemWriteAndReadThread(Object obj)
 		{
@@ -433,7 +433,7 @@ namespace Pelranix.Common.CommonMemory
 		{
 			WriteBoolCallbackStruct callbackStruct = new WriteBoolCallbackStruct(writeData, resultCallback);
 			Thread myWriteThread = new Thread(new ParameterizedThreadStart(MemWriteThread));
-			myWriteThread.Start((Object)callbackStruct);
+			myWriteThread.Start(callbackStruct);
 		}
 		private void MemWriteThread(Object obj)
 		{
@@ -450,7 +450,7 @@ namespace Pelranix.Common.CommonMemory
 		public void AsyncMemRead(PelranixComnMemStringCallback readCallback)
 		{
 			Thread myReadThread = new Thread(new ParameterizedThreadStart(MemReadThread));
-			myReadThread.Start((Object)readCallback);
+			myReadThread.Start(readCallback);
 		}
 		private void MemReadThread(Object obj)
 		{
@@ -470,7 +470,7 @@ namespace Pelranix.Common.CommonMemory
 		public void AsyncMemReadInfinite(PelranixComnMemStringCallback readCallback)
 		{
 			Thread myReadThread = new Thread(new ParameterizedThreadStart(MemReadThreadInfinite));
-			myReadThread.Start((Object)readCallback);
+			myReadThread.Start(readCallback);
 		}
 		private void MemReadThreadInfinite(Object obj)
 		{

@@ -100,8 +100,7 @@ namespace Pelranix.Common.CommonMemory
         }
         public int Read(StringBuilder readData, int readSize)
         {
-            int ret = PelranixMemRead(this.handler, readData, readSize);
-            return ret;
+            return PelranixMemRead(this.handler, readData, readSize);
         }
         public int Read(StringBuilder readData, int readSize, int waitTime)
         {
@@ -145,8 +144,7 @@ namespace Pelranix.Common.CommonMemory
 
         public bool Append(string writeData)
         {
-            bool ret = PelranixMemAppend(this.handler, writeData);
-            return ret;
+            return PelranixMemAppend(this.handler, writeData);
         }
         /// <summary>
         /// Unlike Read and Write, any waitTime, including a negative one, goes straight to the Ex
@@ -154,9 +152,7 @@ namespace Pelranix.Common.CommonMemory
         /// </summary>
         public bool Append(string writeData, int waitTime)
         {
-            bool ret;
-            ret = PelranixMemAppendEx(this.handler, writeData, waitTime);
-            return ret;
+            return PelranixMemAppendEx(this.handler, writeData, waitTime);
         }
 
     }
