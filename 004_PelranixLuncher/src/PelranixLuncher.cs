@@ -118,7 +118,7 @@ namespace Pelranix.Luncher {
 							catch {
 
 								//WinExec関数を呼び出す
-								WinExec(defexec_txt, (uint)SW_SHOWNORMAL);
+								WinExec(defexec_txt, SW_SHOWNORMAL);
 
 							}
 						}
