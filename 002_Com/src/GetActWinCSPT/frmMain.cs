@@ -26,7 +26,7 @@ namespace GetActWinCSPT
         /// Opened once for the life of the form and written on every tick that yields a class name;
         /// the tray program reads the same name, so both sides must agree on it.
         /// </summary>
-        private MemMapWrite memTrayWrite = new MemMapWrite("MemMap_Tray");
+        private MemMapWrite memTrayWrite = new MemMapWrite(MemMapDef.MEMMAP_TRAY);
         /// <summary>
         /// Default tick period in milliseconds, used when the ini file has no Timer/TimerInterval
         /// entry.
@@ -85,13 +85,11 @@ namespace GetActWinCSPT
 
         private Com.File.IniFile GetIniFileData()
         {
-            IniFile cIni;
             string sExePath = Application.ExecutablePath;
             string sFolder = System.IO.Path.GetDirectoryName(sExePath);
             string sFileName = System.IO.Path.GetFileNameWithoutExtension(sExePath);
-            
-                cIni = new IniFile (sFolder + @"\" + sFileName + ".ini");
-            return cIni;
+
+            return new IniFile(sFolder + @"\" + sFileName + ".ini");
         }
 
         private string Process_Check_5()
@@ -305,10 +303,10 @@ namespace GetActWinCSPT
                     case "ApplicationManager_DesktopShellWindow":
                         return "";
                     // A frame whose core window was not found keeps its own class here.
-                    case "ApplicationFrameWindow":
+                    case MemMapDef.csAppFrameWin:
                         return "";
-                    case "Chrome_WidgetWin_1":
-                    case "Windows.UI.Core.CoreWindow":
+                    case MemMapDef.csChromeWidgetWin:
+                    case MemMapDef.csWinUICoreWin:
                         proc_ClassName += " " + p.ProcessName;
                         break;
                     default:
@@ -361,9 +359,9 @@ namespace GetActWinCSPT
 
             switch (sClassName.ToString())
             {
-                case "ApplicationFrameWindow":
+                case MemMapDef.csAppFrameWin:
                     break;
-                case "Windows.UI.Core.CoreWindow":
+                case MemMapDef.csWinUICoreWin:
                     return true;
                 default:
                     return false;
@@ -371,14 +369,14 @@ namespace GetActWinCSPT
 
             // Looks only at the direct children of the frame window, and takes the first child of
             // that class.
-            HWND = WinAPI.FindWindowEx(hWnd, IntPtr.Zero, "Windows.UI.Core.CoreWindow", null);
+            HWND = WinAPI.FindWindowEx(hWnd, IntPtr.Zero, MemMapDef.csWinUICoreWin, null);
             if (HWND != IntPtr.Zero)
             {
                 lParam = HWND;
                 // Replaces the class name rather than appending to it, so the caller sees exactly
                 // "Windows.UI.Core.CoreWindow".
                 sClassName.Clear();
-                sClassName.Append("Windows.UI.Core.CoreWindow");
+                sClassName.Append(MemMapDef.csWinUICoreWin);
             }
             
             return true;
@@ -417,16 +415,12 @@ namespace GetActWinCSPT
 
         private bool CheckSysAppAndReActive(ref IntPtr hWndActive)
         {
-            StringBuilder sbClassName = new StringBuilder(256);
-
-            IntPtr hWndShellView = IntPtr.Zero;
-
             // Asks for at most three candidates but uses only the first, the topmost visible,
             // titled, non-system window.
             List<ProcessData> data = WinProcess.GetAppZNextList(hWndActive, 3);
             if (data.Count() > 0)
             {
-                ProcessData p = (ProcessData)data.ElementAt(0);
+                ProcessData p = data.ElementAt(0);
                 WinProcess.TaskChange(p.handle);
 
                 // The caller's handle is updated so that any style check after this refers to the
@@ -440,8 +434,6 @@ namespace GetActWinCSPT
 
         private bool CheckSysAppAndReActive(ref IntPtr hWndActive, ref StringBuilder sbClassName)
         {
-            IntPtr hWndParent = IntPtr.Zero;
-
             // The "X" title matches none of the title-based rules in IsSysActiveProgram, so only
             // the class-name tests decide here.
             if (WinProcess.IsSysActiveProgram(sbClassName.ToString(),"X" ))
@@ -450,7 +442,7 @@ namespace GetActWinCSPT
                 List<ProcessData> data = WinProcess.GetAppZNextList(hWndActive, 3);
                 if (data.Count() > 0)
                 {
-                    ProcessData p = (ProcessData)data.ElementAt(0);
+                    ProcessData p = data.ElementAt(0);
                     WinProcess.TaskChange(p.handle);
 
                     hWndActive = p.handle;
