@@ -4,6 +4,7 @@ using Pelranix.Common.CommonMemory;
 using Pelranix.CapsuleDll.Common;
 using Pelranix.CapsuleDll.Lowlevel;
 using Pelranix.CapsuleDll.Predication;
+using Pelranix.Data;
 
 namespace Pelranix.Function
 {
@@ -15,7 +16,7 @@ namespace Pelranix.Function
     {
         private static PelranixBrowserInterfaceBase petebrowserinterfacebase = new PelranixBrowserInterfaceBase();
         private static PelranixGlobalVariable peteglobalvariable = PelranixGlobalVariable.GetInstance();
-        private static PelranixMacro petemacro = new PelranixMacro(9);
+        private static PelranixMacro petemacro = new PelranixMacro(PelranixEnviroment.PETEBROWSER_MACROHANDLE);
         private static PelranixUrlPred peteurlpred = PelranixUrlPred.GetInstance();
 
         private static PelranixBrowserRecv pelranixBrowserRecv = null;

@@ -10,6 +10,7 @@ using Pelranix.CapsuleDll.Lowlevel;
 using Pelranix.CapsuleDll.Predication;
 using Pelranix.Data;
 using Pelranix.Common.CommonMemory;
+using Pelranix.Main;
 
 namespace Pelranix.Function
 {
@@ -205,7 +206,7 @@ namespace Pelranix.Function
         public void IEPredURL()
         {
             PelranixUrlPred.PelranixUrlTrans(0);
-            PelranixTools.PelranixPostMessage(2082, IntPtr.Zero, IntPtr.Zero);    // WM_PELRANIX_KEYB_UYOSOKU_SHOW
+            PelranixTools.PelranixPostMessage(PelranixMainEvent.WM_PELRANIX_KEYB_UYOSOKU_SHOW, IntPtr.Zero, IntPtr.Zero);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Pelranix.Function
 		{
 			// Climb from the key under the pointer to the nearest ancestor that is an active scan
 			// key; if none is found the loop ends with focus set to zero.
-			while (present != (System.IntPtr)(int)0) {
+			while (present != (System.IntPtr)0) {
 				if (PelranixKeybConf.IsActivePetekey(present)) {
 					break;
 				}

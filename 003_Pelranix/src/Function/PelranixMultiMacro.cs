@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 using Pelranix.CapsuleDll.Lowlevel;
+using Pelranix.Data;
+using Pelranix.Main;
 
 namespace Pelranix.Function
 {
@@ -150,14 +152,14 @@ namespace Pelranix.Function
 					if ( macro != pelranixLockMacroString )
 					{
 						// 15-06-18 マクロ同時実行モードで行う。
-						MultiMacroExec( 8, macro, false );
+						MultiMacroExec( PelranixEnviroment.PELRANIX_SUBMACROHANDLE, macro, false );
 					}
 					// 15-06-05 集中ロック解除
 					else
 					{
 						// ロック解除メッセージ
 						PelranixTools.PelranixSendMessage ( 
-							2355u,
+							PelranixMainEvent.WM_PELRANIX_KEYB_TOGGLE_KEYLOCK,
 							System.IntPtr.Zero, 
 							System.IntPtr.Zero );
 
@@ -240,7 +242,7 @@ namespace Pelranix.Function
 					if ( pelranixMacros[macropointer].IsPelranixLockMacroCancel() == true )
 					{
 						// 中止マクロ実行
-						MultiMacroExec( 8, "Direct(Esc)", false );
+						MultiMacroExec( PelranixEnviroment.PELRANIX_SUBMACROHANDLE, "Direct(Esc)", false );
 
 						pelranixMacros[macropointer].Finalize();
 						pelranixMacros[macropointer] = null;

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using RECT = Pelranix.Data.RECT;
 using Pelranix.CapsuleDll.Lowlevel;
 using Pelranix.Data;
+using Pelranix.Main;
 
 namespace Pelranix.Function
 {
@@ -56,9 +57,9 @@ namespace Pelranix.Function
 				string	strTitle = title_class.ToString();
 
 				// Own windows and desktop shell windows are left out of the switch list.
-				if ( strTitle == "Pelranix::Keyboard" 
-					|| strTitle == "PelranixMain" 
-					|| strTitle == "Program Manager"
+				if ( strTitle == PelranixEnviroment.PelranixWindowName 
+					|| strTitle == PelranixEnviroment.PelranixClassName 
+					|| strTitle == PelranixEnviroment.ProgramManager
 					|| strTitle == "Bing デスクトップ"
 					)
 				{
@@ -143,16 +144,16 @@ namespace Pelranix.Function
 					// The HGlobal string is posted to another window and is not freed here; its
 					// lifetime ends with the receiver.
 					PelranixTools.PelranixPostMessage ( 
-						2561u,
-						new System.IntPtr ( 1577 ), 
+						PelranixMainEvent.WM_IPC_MACRO,
+						new System.IntPtr ( PelranixMainEvent.WM_PELRANIX_MAIN_MACRO_BROWSER_URL ), 
 						Marshal.StringToHGlobalAnsi( pelranixSetting.PelranixBrowserKeyCfg ) );
 				}
 				else if ( IsPelranixBrowser ( PelranixWinAPI.GetForegroundWindow() ) == true )
 				{
 					// Rasterバンクを閉じる
 					PelranixTools.PelranixPostMessage ( 
-						2561u,
-						new System.IntPtr ( 1576 ), 
+						PelranixMainEvent.WM_IPC_MACRO,
+						new System.IntPtr ( PelranixMainEvent.WM_PELRANIX_MAIN_MACRO_BROWSER_SUSPEND ), 
 						Marshal.StringToHGlobalAnsi( nopLoadCfg ) );
 				}
 			}

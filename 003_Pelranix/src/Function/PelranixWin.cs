@@ -910,7 +910,7 @@ namespace Pelranix.Function
             // changed.
             int nUD = 0;
             if (UpDown == true){
-                nUD = (int)PelranixWinAPI.KEYEVENTF_KEYUP;
+                nUD = PelranixWinAPI.KEYEVENTF_KEYUP;
             }
             //上げていく処理
             if (WindowFlag == true){

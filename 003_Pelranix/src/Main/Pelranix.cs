@@ -91,7 +91,7 @@ namespace Pelranix.Main
 							string Classname = buf.ToString();
 							// The text compared comes from the window's title, not from its
 							// registered class.
-							if ("Pelranix::Keyboard" == Classname || "PelranixMain" == Classname) {
+							if (PelranixEnviroment.PelranixWindowName == Classname || PelranixEnviroment.PelranixClassName == Classname) {
 								return true;
 							}
 						}
@@ -162,8 +162,8 @@ namespace Pelranix.Main
 			petekeybdisp = PelranixKeybDisp.GetInstance();
 			// Needs the delegate fields; they live as long as this object, so they are not
 			// collected while native code holds the callbacks.
-			if (!PelranixKeybDisp.KeybDispInit(Program.hInstance, (IntPtr)0, "", 1, delegatePelranixProc, delegateKeybdKeyProc, "PelranixMain", "Pelranix::Keyboard",
-											101)) {
+			if (!PelranixKeybDisp.KeybDispInit(Program.hInstance, (IntPtr)0, "", 1, delegatePelranixProc, delegateKeybdKeyProc, PelranixEnviroment.PelranixClassName, PelranixEnviroment.PelranixWindowName,
+											PelranixEnviroment.IDI_PELRANIX_MAIN)) {
 				MessageBox.Show("Peteメインウィンドウ生成に失敗しました", "Pelranix Error");
 				return false;
 			}
@@ -231,11 +231,11 @@ namespace Pelranix.Main
 			PelranixTools.PelranixPostMessage(2305, (IntPtr)0, (IntPtr)0);
 			PelranixOprtPred.PelranixOprtTrans(0);
 
-			PelranixTools.PelranixPostMessage(2081, (IntPtr)0, (IntPtr)0);
+			PelranixTools.PelranixPostMessage(PelranixMainEvent.WM_PELRANIX_KEYB_PYOSOKU_SHOW, (IntPtr)0, (IntPtr)0);
 			PelranixUrlPred.PelranixUrlTrans(0);
 
-			PelranixTools.PelranixPostMessage(2082, (IntPtr)0, (IntPtr)0);
-			PelranixTools.PelranixPostMessage(2225, (IntPtr)0, (IntPtr)0);
+			PelranixTools.PelranixPostMessage(PelranixMainEvent.WM_PELRANIX_KEYB_UYOSOKU_SHOW, (IntPtr)0, (IntPtr)0);
+			PelranixTools.PelranixPostMessage(PelranixMainEvent.WM_IPC_KEYB_START_KEY, (IntPtr)0, (IntPtr)0);
 
 			return true;
 		}

@@ -41,7 +41,7 @@ namespace Pelranix.Main
 				switch (message) {
 				// bZ[
 				case WM_MOUSEACTIVATE:
-					PelranixTools.PelranixSendMessage(2130, (IntPtr)0, (IntPtr)0);
+					PelranixTools.PelranixSendMessage(PelranixMainEvent.WM_PELRANIX_MAIN_FOREGROUND_RESTORE, (IntPtr)0, (IntPtr)0);
 					// Returning 0 here (MA_NOACTIVATE is 3) still lets Windows activate the
 					// window; the custom message is sent before that.
 					return 0;
@@ -70,7 +70,7 @@ namespace Pelranix.Main
 						pt.y = (lParam >> 16) & 0xffff;
 						pelranixKeybScan.KeybdCaptureChange(PelranixKeybDisp.GetKeyFromPt(hwnd, pt));
 					}
-					return ((IntPtr)PelranixTools.PelranixSendMessage(2129, (IntPtr)0, (IntPtr)0)).ToInt32();
+					return PelranixTools.PelranixSendMessage(PelranixMainEvent.WM_PELRANIX_MAIN_FOREGROUND_SAVE, (IntPtr)0, (IntPtr)0).ToInt32();
 
 				// }EXl
 				case PelranixGlobalMessage.WM_NCLBUTTONDOWN:

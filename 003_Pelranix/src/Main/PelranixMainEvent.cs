@@ -1480,21 +1480,21 @@ namespace Pelranix.Main
 				if (pointer != 0)
 				{
 					PreposCount = (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer)));
-					PelranixWordPred.TransCandidateSeek(1, PreposCount+1);
+					PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_SETPOS, PreposCount+1);
 					PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_YOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				}
 				break;
 
 			case (WM_IPC_TRANS_MACRO_TRANS_MODE_BACK):				// macro(次出力)
-				if (PelranixWordPred.TransCandidateSeek(7, 0) == -1)
+				if (PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_REWIND, 0) == -1)
 				{
 					PelranixWordPred.TransCandidateBookmarkClear();
-					PelranixWordPred.TransCandidateSeek(2, 0);
+					PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);
 					PreposCount = 0;
 				}
 				else
 				{
-					PreposCount = (uint)(PelranixWordPred.TransCandidateSeek(0, 0) - 1);
+					PreposCount = (uint)(PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_GETPOS, 0) - 1);
 				}
 				PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_YOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				break;
@@ -1599,7 +1599,7 @@ namespace Pelranix.Main
 						}
 						if (!SW_ACTIVE)
 						{
-							PelranixMacro desktop = new PelranixMacro(7);
+							PelranixMacro desktop = new PelranixMacro(PelranixEnviroment.PELRANIX_DSKTOPMACROHANDLE);
 							desktop.Initialize("Direct(NRlsWindow) Direct(D) Direct(NRlsWindow)");
 							desktop.ExecMacro(true, false);
 							desktop.Finalize();
@@ -1722,21 +1722,21 @@ namespace Pelranix.Main
 				if (pointer != 0)
 				{
 					PreposCount = (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer)));
-					PelranixOprtPred.PredCandidateSeek(1, PreposCount+1);
+					PelranixOprtPred.PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_SETPOS, PreposCount+1);
 					PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_PYOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				}
 				break;
 
 			case (WM_IPC_PRED_MACRO_MODE_BACK):				// macro(次出力)
-				if (PelranixOprtPred.PredCandidateSeek(7, 0) == -1)
+				if (PelranixOprtPred.PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_REWIND, 0) == -1)
 				{
 					PelranixOprtPred.PredCandidateBookmarkClear();
-					PelranixOprtPred.PredCandidateSeek(2, 0);
+					PelranixOprtPred.PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);
 					PreposCount = 0;
 				}
 				else
 				{
-					PreposCount = (uint)(PelranixOprtPred.PredCandidateSeek(0, 0) - 1);
+					PreposCount = (uint)(PelranixOprtPred.PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_GETPOS, 0) - 1);
 				}
 				PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_PYOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				break;
@@ -1785,7 +1785,7 @@ namespace Pelranix.Main
 					if (peteexports.StrncmpMin("IEFrame", extClass.ToString()))
 					{
 						// IEのアドレスバーへ直接入力
-						PelranixMacro fore = new PelranixMacro(7);
+						PelranixMacro fore = new PelranixMacro(PelranixEnviroment.PELRANIX_DSKTOPMACROHANDLE);
 						fore.Initialize("Direct(NRlsAlt) Direct(D) Direct(NRlsAlt) Direct(Del) DirectPhrase(" + extUrl + ") Direct(Enter)");
 						fore.ExecMacro(true, false);
 						fore.Finalize();
@@ -1811,21 +1811,21 @@ namespace Pelranix.Main
 				if (pointer != 0)
 				{
 					PreposCount = (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer)));
-					PelranixUrlPred.UrlPredCandidateSeek(1, PreposCount + 1);
+					PelranixUrlPred.UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_SETPOS, PreposCount + 1);
 					PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_UYOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				}
 				break;
 
 			case (WM_IPC_URLPRED_MACRO_MODE_BACK):				// macro(次出力)
-				if (PelranixUrlPred.UrlPredCandidateSeek(7, 0) == -1)
+				if (PelranixUrlPred.UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_REWIND, 0) == -1)
 				{
 					PelranixUrlPred.UrlPredCandidateBookmarkClear();
-					PelranixUrlPred.UrlPredCandidateSeek(2, 0);
+					PelranixUrlPred.UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);
 					PreposCount = 0;
 				}
 				else
 				{
-					PreposCount = (uint)(PelranixUrlPred.UrlPredCandidateSeek(0, 0) - 1);
+					PreposCount = (uint)(PelranixUrlPred.UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_GETPOS, 0) - 1);
 				}
 				PelranixTools.PelranixPostMessage(WM_PELRANIX_KEYB_UYOSOKU_SHOW, new IntPtr(PreposCount), IntPtr.Zero);
 				break;
@@ -1932,8 +1932,8 @@ namespace Pelranix.Main
 		private const uint WM_PELRANIX_MAIN_MACRO_SIZE_DOWN         = 1046;
 		private const uint WM_PELRANIX_MAIN_MACRO_BROWSER_START     = 1574;
 		private const uint WM_PELRANIX_MAIN_MACRO_BROWSER_ST2       = 1575;
-		private const uint WM_PELRANIX_MAIN_MACRO_BROWSER_SUSPEND   = 1576;
-		private const uint WM_PELRANIX_MAIN_MACRO_BROWSER_URL       = 1577;
+		internal const uint WM_PELRANIX_MAIN_MACRO_BROWSER_SUSPEND   = 1576;
+		internal const uint WM_PELRANIX_MAIN_MACRO_BROWSER_URL       = 1577;
 		private const uint WM_PELRANIX_MAIN_MACRO_BROWSER_HOME      = 1578;
 		private const uint WM_PELRANIX_MAIN_MACRO_LUNCHER           = 1579;
 
@@ -1945,18 +1945,18 @@ namespace Pelranix.Main
 		private const uint WM_PELRANIX_MAIN_SIZE_DOWN               = 2118;
 		private const uint WM_PELRANIX_MAIN_SIZE_CHANGE_ABS_X       = 2144;
 		private const uint WM_PELRANIX_MAIN_SIZE_CHANGE_ABS_Y       = 2145;
-		private const uint WM_PELRANIX_MAIN_FOREGROUND_SAVE         = 2129;
-		private const uint WM_PELRANIX_MAIN_FOREGROUND_RESTORE      = 2130;
+		internal const uint WM_PELRANIX_MAIN_FOREGROUND_SAVE         = 2129;
+		internal const uint WM_PELRANIX_MAIN_FOREGROUND_RESTORE      = 2130;
 		private const uint WM_PELRANIX_DISP_PROPERTY_CHANGE         = 2305;
 		private const uint WM_PELRANIX_MAIN_RELOAD_SETTING          = 2306;
 
-		private const uint WM_IPC_MACRO                         = 2561;
+		internal const uint WM_IPC_MACRO                         = 2561;
 		private const uint WM_IPC_KEYB_MACRO                    = 2562;
 		private const uint WM_IPC_TRANS_MACRO                   = 2563;
 		private const uint WM_IPC_PRED_MACRO                    = 2564;
 		private const uint WM_IPC_URLPRED_MACRO                 = 2565;
 		private const uint WM_PELRANIX_KEYB_MACRO_EXEC              = 2566;
-		private const uint WM_PELRANIX_MACRO_EXEC_LOCK_END          = 2567;
+		internal const uint WM_PELRANIX_MACRO_EXEC_LOCK_END          = 2567;
 		private const uint WM_KEYBOARD_DISP                     = 2817;
 
 		// キーボードマクロ
@@ -2040,9 +2040,9 @@ namespace Pelranix.Main
 		private const uint WM_IPC_TRANS_MACRO_TRANS_SCANOPT       = 1816;
 
 		// 画面・予測表示
-		private const uint WM_PELRANIX_KEYB_YOSOKU_SHOW               = 2080;
-		private const uint WM_PELRANIX_KEYB_PYOSOKU_SHOW              = 2081;
-		private const uint WM_PELRANIX_KEYB_UYOSOKU_SHOW              = 2082;
+		internal const uint WM_PELRANIX_KEYB_YOSOKU_SHOW               = 2080;
+		internal const uint WM_PELRANIX_KEYB_PYOSOKU_SHOW              = 2081;
+		internal const uint WM_PELRANIX_KEYB_UYOSOKU_SHOW              = 2082;
 		private const uint WM_PELRANIX_MAIN_TASK_REGISTER             = 2112;
 		private const uint WM_PELRANIX_MAIN_LICKEY_SCAN               = 2113;
 		private const uint WM_PELRANIX_MAIN_SPEED_SCAN                = 2114;
@@ -2066,13 +2066,13 @@ namespace Pelranix.Main
 
 		// スキャン
 		private const uint WM_IPC_KEYB_HOME_KEY                   = 2224;
-		private const uint WM_IPC_KEYB_START_KEY                  = 2225;
+		internal const uint WM_IPC_KEYB_START_KEY                  = 2225;
 		private const uint WM_IPC_KEYB_KEYBOARD_KEY               = 2226;
 		private const uint WM_PELRANIX_MAIN_KEYB_YOSOKU_SHOW          = 2227;
 		private const uint WM_PELRANIX_MAIN_KEYB_PYOSOKU_SHOW         = 2228;
 		private const uint WM_PELRANIX_MAIN_KEYB_UYOSOKU_SHOW         = 2229;
 		private const uint WM_PELRANIX_KEYB_CAPTURE_FORCEY_HOME_KEY   = 2230;
-		private const uint WM_IPC_KEYB_KEY_UP                     = 2256;
+		internal const uint WM_IPC_KEYB_KEY_UP                     = 2256;
 		private const uint WM_IPC_KEYB_KEY_RIGHT                  = 2257;
 		private const uint WM_PELRANIX_KEYB_CAPTURE_PARENT_KEY        = 2258;
 		private const uint WM_FORCE_KEYB_KEYRELEASE               = 2272;
@@ -2107,7 +2107,7 @@ namespace Pelranix.Main
 		private const uint WM_PELRANIX_KEYB_RELOAD_YOSOKU             = 2352;
 		private const uint WM_PELRANIX_KEYB_RELOAD_PRED               = 2353;
 		private const uint WM_PELRANIX_KEYB_RELOAD_URL                = 2354;
-		private const uint WM_PELRANIX_KEYB_TOGGLE_KEYLOCK            = 2355;
+		internal const uint WM_PELRANIX_KEYB_TOGGLE_KEYLOCK            = 2355;
 		private const uint WM_PELRANIX_KEYB_KEYLOCK_KEY               = 2356;
 
 		// ハードキー・ゾーン選択

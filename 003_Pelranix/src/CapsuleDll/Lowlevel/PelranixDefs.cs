@@ -41,9 +41,9 @@ namespace Pelranix.CapsuleDll.Lowlevel
 	/// </summary>
 	internal enum PelranixKeybCmd : uint
 	{
-		KEYBOARD_AUTO_SCAN = 2256,			// WM_IPC_KEYB_KEY_UP (次のキーへ)
-		KEYBOARD_RESET_SCANTIMER = 2355,	// WM_PELRANIX_KEYB_TOGGLE_KEYLOCK (ロックを外し通常のスキャン間隔へ)
-		KEYBOARD_LOCK_RESET = 2567,			// WM_PELRANIX_MACRO_EXEC_LOCK_END (ロック中のマクロを終える)
+		KEYBOARD_AUTO_SCAN = Main.PelranixMainEvent.WM_IPC_KEYB_KEY_UP,				// 次のキーへ
+		KEYBOARD_RESET_SCANTIMER = Main.PelranixMainEvent.WM_PELRANIX_KEYB_TOGGLE_KEYLOCK,	// ロックを外し通常のスキャン間隔へ
+		KEYBOARD_LOCK_RESET = Main.PelranixMainEvent.WM_PELRANIX_MACRO_EXEC_LOCK_END,		// ロック中のマクロを終える
 	}
 
 	/// <summary>

@@ -3,6 +3,7 @@ namespace Pelranix.CapsuleDll.Lowlevel
     using System;
     using System.Runtime.InteropServices;
     using System.Text;
+    using Pelranix.Data;
 
     /// <summary>
     /// One macro step: group is sent as the message, fnc as wParam and arg as the text in lParam.
@@ -148,11 +149,11 @@ namespace Pelranix.CapsuleDll.Lowlevel
             {
                 // Seek mode 2 starts from the beginning, mode 4 moves to the next step; both
                 // return the current argument length, or -1 once past the end.
-                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, 2, 0);            
+                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);            
             }
             else
             {
-                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, 4, 0);
+                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, PelranixEnviroment.PELRANIX_CANDIDATE_NEXT, 0);
             }
             // Each step's argument length comes from the previous seek, sizing the buffer with
             // room for the terminator.
@@ -178,7 +179,7 @@ namespace Pelranix.CapsuleDll.Lowlevel
                 }
                 // Advances only after a step is handled, so a stop at a lock step leaves the
                 // cursor on that step.
-                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, 4, 0);
+                ret = PelranixMacro.MacroCandidateSeek(this.pelranixMacroHandle, PelranixEnviroment.PELRANIX_CANDIDATE_NEXT, 0);
             }
 
             return true;

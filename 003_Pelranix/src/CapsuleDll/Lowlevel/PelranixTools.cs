@@ -67,7 +67,7 @@ namespace Pelranix.CapsuleDll.Lowlevel
         /// </summary>
         public enum WM : uint
         {
-            LOGOUT_EDIT = 2080,     // WM_PELRANIX_KEYB_YOSOKU_SHOW (読みの変更後に変換候補を再表示)
+            LOGOUT_EDIT = Main.PelranixMainEvent.WM_PELRANIX_KEYB_YOSOKU_SHOW,     // 読みの変更後に変換候補を再表示
         }
 
         [DllImport("PelranixTools.dll")]

@@ -5,6 +5,7 @@ using System.Windows.Forms;				//ここはサンプルです。自由に変え�
 using System.Threading;					//ここはサンプルです。自由に変えてください。
 
 using Com.MemMap.Pelranix;
+using Pelranix.Data;
 
 
 namespace Pelranix.CapsuleDll.Predication{
@@ -277,7 +278,7 @@ namespace Pelranix.CapsuleDll.Predication{
 				if(!memTrayRead.IsOk()){
 					// A failed open is only counted. The lookup is skipped and the method falls
 					// through to ClassName.
-					if(!memTrayRead.Open("MemMap_Tray")){
+					if(!memTrayRead.Open(MemMapDef.MEMMAP_TRAY)){
 						memTrayOpenChk++;	//本当に構わないので回避メソッドを記入していない。
 					}
 				}
@@ -324,7 +325,7 @@ namespace Pelranix.CapsuleDll.Predication{
 			uint candCount = PelranixOprtTrans(max);
 			pelranixCandidates = new OprtCandidate[candCount];
 
-			int ret = PredCandidateSeek(2,0);
+			int ret = PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST,0);
 			int i = 0;
 			while (ret != -1) {
 				//クラス作成
@@ -332,7 +333,7 @@ namespace Pelranix.CapsuleDll.Predication{
 				pelranixCandidates[i].code	= this.GetCandidateNowCode();
 				pelranixCandidates[i].name	= this.GetCandidateNowName();
 				pelranixCandidates[i].macro = this.GetCandidateNowMacro();
-				ret = PredCandidateSeek(4,0);
+				ret = PredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_NEXT,0);
 				i++;
 			}
 			return ( pelranixCandidates );
@@ -391,7 +392,7 @@ namespace Pelranix.CapsuleDll.Predication{
 			return sb.ToString();
 		}
 
-		private static MemMapRead memTrayRead = new MemMapRead("MemMap_Tray");
+		private static MemMapRead memTrayRead = new MemMapRead(MemMapDef.MEMMAP_TRAY);
 		private static int memTrayOpenChk = 0;
 		private static IntPtr memhWnd = IntPtr.Zero;
 		private static PelranixOprtPred pelranixOprtPred = null;

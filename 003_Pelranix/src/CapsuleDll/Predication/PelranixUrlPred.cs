@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;	//ここはサンプルです。自由に変えてください。
 using System.Text;						//ここはサンプルです。自由に変えてください。
+using Pelranix.Data;
 
 namespace Pelranix.CapsuleDll.Predication{
 
@@ -232,14 +233,14 @@ namespace Pelranix.CapsuleDll.Predication{
 			uint candCount = PelranixUrlTrans(max);
 			pelranixCandidates = new UrlCandidate[candCount];
 
-			int ret = UrlPredCandidateSeek(2, 0);
+			int ret = UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);
 			int i = 0;
 			while (ret != -1 && i < candCount) {
 				pelranixCandidates[i] = new UrlCandidate();
 				pelranixCandidates[i].code = this.GetCandidateNowCode();
 				pelranixCandidates[i].title = this.GetCandidateNowTitle();
 				pelranixCandidates[i].url = this.GetCandidateNowUrl();
-				ret = UrlPredCandidateSeek(4, 0);
+				ret = UrlPredCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_NEXT, 0);
 				i++;
 			}
 			return (pelranixCandidates);

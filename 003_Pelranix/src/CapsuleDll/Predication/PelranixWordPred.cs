@@ -321,16 +321,16 @@ namespace Pelranix.CapsuleDll.Predication
             Marshal.FreeHGlobal(read);
 
             // 実行
-            uint candCount = (uint)PelranixWordTrans(max); // 出現頻度の多い順（混合辞書）
+            uint candCount = PelranixWordTrans(max); // 出現頻度の多い順（混合辞書）
 
             // The array is sized from the count PelranixWordTrans returns, and the walk stops there.
             pelranixCandidates = new string[candCount];
             // Member3までシーク
-            int rr = PelranixWordPred.TransCandidateSeek(2, 0);
+            int rr = PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_FIRST, 0);
             for (int i = 0; rr != -1 && i < candCount; i++)
             {
                 pelranixCandidates[i] = this.GetCandidateNow(); ; // MeberX文字列取得
-                rr = PelranixWordPred.TransCandidateSeek(4, 0); // next_member文字列取得
+                rr = PelranixWordPred.TransCandidateSeek(PelranixEnviroment.PELRANIX_CANDIDATE_NEXT, 0); // next_member文字列取得
             }
 
             return pelranixCandidates;
