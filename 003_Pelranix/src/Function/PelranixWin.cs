@@ -420,7 +420,7 @@ namespace Pelranix.Function
                     PelranixWordPred.PelranixWordTrans(0);
                     PelranixTools.PelranixPostMessage((uint)PelranixTools.WM.LOGOUT_EDIT, IntPtr.Zero, IntPtr.Zero);
                     PelranixLogOut.WriteLog("BS", "Direct");
-                    PelranixLogOut.AddCounter(4, false);
+                    PelranixLogOut.AddCounter(PelranixLogOut.PELRANIX_COUNTER_CHARBS, false);
                     // Returns here, so the C_KEYIN counter is not added for a Backspace.
                     return;
                 }

@@ -556,7 +556,7 @@ namespace Pelranix.Main
 					PelranixKeybDisp.CreateTransKey(peteconf.YosokuKey, (IntPtr)wParam, peteconf.YosokuColor, pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt);
 					if (pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt)
 					{
-						PelranixKeybDisp.ZoneSelectInit(0);
+						PelranixKeybDisp.ZoneSelectInit(PelranixEnviroment.PELRANIX_YOWINTYPE_TRANS);
 					}
 				}
 				break;
@@ -568,7 +568,7 @@ namespace Pelranix.Main
 					PelranixKeybDisp.CreatePredKey(peteconf.PYosokuKey, (IntPtr)wParam, peteconf.PYosokuColor, pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt);
 					if (pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt)
 					{
-						PelranixKeybDisp.ZoneSelectInit(1);
+						PelranixKeybDisp.ZoneSelectInit(PelranixEnviroment.PELRANIX_YOWINTYPE_PRED);
 					}
 				}
 				break;
@@ -580,7 +580,7 @@ namespace Pelranix.Main
 					PelranixKeybDisp.CreateUrlPredKey(peteconf.UYosokuKey, (IntPtr)wParam, peteconf.UYosokuColor, pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt);
 					if (pelranixHardKeydb.HardKeyFlag && pelranixHardKeydb.HardKeyboardOpt)
 					{
-						PelranixKeybDisp.ZoneSelectInit(2);
+						PelranixKeybDisp.ZoneSelectInit(PelranixEnviroment.PELRANIX_YOWINTYPE_URL);
 					}
 				}
 				break;
@@ -792,7 +792,7 @@ namespace Pelranix.Main
 				break;
 
 			case WM_KEYB_SELECTED_KEY:
-				PelranixLogOut.AddCounter(1, false);				// モード 1
+				PelranixLogOut.AddCounter(PelranixLogOut.PELRANIX_COUNTER_CLICK, false);				// モード 1
 
 				// 選択後処理
 				PelranixTools.PelranixPostMessage(WM_KEYB_AFTER_SELECTED_KEY, (IntPtr)wParam, IntPtr.Zero);
@@ -1065,35 +1065,35 @@ namespace Pelranix.Main
 			case WM_IPC_KEYB_MACRO_SCAN_YOMI_KANJI_CHANGE:		//# macro(スキャン表示 読み漢字) 
 				if (pointer != 0)
 				{
-					PelranixHardKeyb.KanjiPalletSet(1, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
+					PelranixHardKeyb.KanjiPalletSet(PelranixHardKeyb.PELRANIX_KANJIPALLET_MODE, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
 				}
 				break;
 
 			case WM_IPC_KEYB_MACRO_SCAN_YOMI_NUM_CHANGE:		//# macro(スキャン表示 読みそれ以外)
 				if (pointer != 0)
 				{
-					PelranixHardKeyb.KanjiPalletSet(2, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
+					PelranixHardKeyb.KanjiPalletSet(PelranixHardKeyb.PELRANIX_KANJIPALLET_SUBMODE, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
 				}
 				break;
 
 			case WM_IPC_KEYB_MACRO_SCAN_SIDE_CHANGE:		//# macro(スキャン表示 サイド漢字) 
 				if (pointer != 0)
 				{
-					PelranixHardKeyb.KanjiPalletSet(3, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
+					PelranixHardKeyb.KanjiPalletSet(PelranixHardKeyb.PELRANIX_KANJIPALLET_DAISHO_MODE, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
 				}
 				break;
 
 			case WM_IPC_KEYB_MACRO_SCAN_SIDE_READ_CHANGE:		//# macro(スキャン表示 サイドよみ) 
 				if (pointer != 0)
 				{
-					PelranixHardKeyb.KanjiPalletSet(4, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
+					PelranixHardKeyb.KanjiPalletSet(PelranixHardKeyb.PELRANIX_KANJIPALLET_EIJI_MODE, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
 				}
 				break;
 
 			case WM_IPC_KEYB_MACRO_SCAN_ALTERNATE_CHANGE:		//# macro(スキャン表示 代替文字) 
 				if (pointer != 0)
 				{
-					PelranixHardKeyb.KanjiPalletSet(5, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
+					PelranixHardKeyb.KanjiPalletSet(PelranixHardKeyb.PELRANIX_KANJIPALLET_KIGOU_MODE, (uint)Convert.ToInt32(Marshal.PtrToStringAnsi(new IntPtr(pointer))));
 				}
 				break;
 
