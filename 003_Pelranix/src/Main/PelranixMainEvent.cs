@@ -656,14 +656,14 @@ namespace Pelranix.Main
 				if (ProcessListForm.ExecuteStatus() && wParam == 27)
 				{
 					// タスク一覧表示中のESCはWindowsキーと同時に送る
-					PelranixWinAPI.keybd_eventR(0x5B, 0, 0, IntPtr.Zero);			// VK_LWIN
+					PelranixWinAPI.keybd_eventR((byte)PelranixTools.VEC.VK_LWIN, 0, 0, IntPtr.Zero);
 					PelranixWinAPI.keybd_eventR((byte)wParam, 0, 0, IntPtr.Zero);
-					PelranixWinAPI.keybd_eventR((byte)wParam, 0, 2, IntPtr.Zero);	// KEYEVENTF_KEYUP
-					PelranixWinAPI.keybd_eventR(0x5B, 0, 2, IntPtr.Zero);
+					PelranixWinAPI.keybd_eventR((byte)wParam, 0, PelranixWinAPI.KEYEVENTF_KEYUP, IntPtr.Zero);
+					PelranixWinAPI.keybd_eventR((byte)PelranixTools.VEC.VK_LWIN, 0, PelranixWinAPI.KEYEVENTF_KEYUP, IntPtr.Zero);
 				}
 				else
 				{
-					PelranixHardKeyb.HardKeybDirect((int)wParam, 1);
+					PelranixHardKeyb.HardKeybDirect((int)wParam, PelranixHardKeyb.PETEHARDKEYB_KEYDOWN);
 					return PELRANIX_EVENT_SUCCESS;
 				}
 				break;
@@ -672,14 +672,14 @@ namespace Pelranix.Main
 				if (ProcessListForm.ExecuteStatus() && wParam == 27)
 				{
 					// タスク一覧表示中のESCはWindowsキーと同時に送る
-					PelranixWinAPI.keybd_eventR(0x5B, 0, 0, IntPtr.Zero);			// VK_LWIN
+					PelranixWinAPI.keybd_eventR((byte)PelranixTools.VEC.VK_LWIN, 0, 0, IntPtr.Zero);
 					PelranixWinAPI.keybd_eventR((byte)wParam, 0, 0, IntPtr.Zero);
-					PelranixWinAPI.keybd_eventR((byte)wParam, 0, 2, IntPtr.Zero);	// KEYEVENTF_KEYUP
-					PelranixWinAPI.keybd_eventR(0x5B, 0, 2, IntPtr.Zero);
+					PelranixWinAPI.keybd_eventR((byte)wParam, 0, PelranixWinAPI.KEYEVENTF_KEYUP, IntPtr.Zero);
+					PelranixWinAPI.keybd_eventR((byte)PelranixTools.VEC.VK_LWIN, 0, PelranixWinAPI.KEYEVENTF_KEYUP, IntPtr.Zero);
 				}
 				else
 				{
-					PelranixHardKeyb.HardKeybDirect((int)wParam, 2);
+					PelranixHardKeyb.HardKeybDirect((int)wParam, PelranixHardKeyb.PETEHARDKEYB_KEYUP);
 					return PELRANIX_EVENT_SUCCESS;
 				}
 				break;
