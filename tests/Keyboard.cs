@@ -24,7 +24,7 @@ namespace Pelranix.Tests
 			if (started != null)
 				return;
 			string dir = Path.Combine(Path.GetTempPath(), "pelranix-test-" + Process.GetCurrentProcess().Id);
-			string shipped = Path.GetFullPath(Path.Combine(CoreTests.Bin, "..", "003_Pelranix"));
+			string shipped = Path.GetFullPath(Path.Combine(CoreTests.Bin, "..", "Pelranix"));
 			foreach (string file in Directory.GetFiles(shipped, "*.txt", SearchOption.AllDirectories)) {
 				string to = Path.Combine(dir, file.Substring(shipped.Length + 1));
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
